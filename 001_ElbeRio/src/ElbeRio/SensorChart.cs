@@ -1,0 +1,10 @@
+using Microcharts;
+using Xamarin.Forms;
+
+namespace ElbeRio
+{
+    public class SensorChart
+    {
+        public Chart ChartData { get; set; }
+    }
+}
