@@ -297,7 +297,7 @@ namespace ElbeRio {
                 valueAxes.MaximumPadding = 0.06;
                 valueAxes.MinimumPadding = 0;
 
-                var series1 = new ColumnSeries();
+                var series1 = new BarSeries();
                 Plot.Series.Add(series1);
                 series1.ItemsSource = _currentDataSorted;
                 series1.Title = currentChartTitle;
@@ -315,7 +315,7 @@ namespace ElbeRio {
 
                 Plot.InvalidatePlot(true);
 
-                foreach (var a in Plot.Series.OfType<ColumnSeries>()) {
+                foreach (var a in Plot.Series.OfType<BarSeries>()) {
                     var m = a.MaxY;
                 }
 

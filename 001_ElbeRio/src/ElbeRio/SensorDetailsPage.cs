@@ -1,18 +1,11 @@
 #pragma warning disable
-namespace ElbeRio
-{
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("SensorDetailsPage.xaml")]
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class SensorDetailsPage : global::Xamarin.Forms.TabbedPage
-	{
-	}
-}
+using Xamarin.Forms;
 namespace ElbeRio
 {
 	public partial class SensorDetailsPage : global::Xamarin.Forms.TabbedPage
 	{
 		// Builds one row of the sensor item list.
-		private global::Xamarin.Forms.ViewCell CreateSensorItemCell()
+		private global::Xamarin.Forms.ViewCell CreateTurnItemCell()
 		{
 			var cell = new global::Xamarin.Forms.ViewCell();
 

@@ -68,7 +68,7 @@ namespace ElbeRio
                         plot.Axes.Add (new CategoryAxis { Position = AxisPosition.Bottom, GapWidth = 0, IsAxisVisible = false, IsZoomEnabled = false, IsPanEnabled = false });
                         plot.Axes.Add (new LinearAxis { Position = AxisPosition.Left, MinimumPadding = 0, AbsoluteMinimum = 0, IsZoomEnabled = false, IsPanEnabled = false });
 
-                        var columnSeries = new ColumnSeries { Title = Properties.Resources.Distance, ItemsSource = friend.LapSummary.LapSummaryLast30, ValueField = "DistanceConverted", FillColor = BelroVik.ColorHelpers.Color.AppFrameworkLightColor.ToOxyColor () };
+                        var columnSeries = new BarSeries { Title = Properties.Resources.Distance, ItemsSource = friend.LapSummary.LapSummaryLast30, ValueField = "DistanceConverted", FillColor = BelroVik.ColorHelpers.Color.AppFrameworkLightColor.ToOxyColor () };
                         plot.Series.Add (columnSeries);
 
                         this.Plot = plot;

@@ -5,6 +5,7 @@ using Microcharts;
 using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
+using OxyPlot.Legends;
 using OxyPlot.Series;
 using OxyPlot.Xamarin.Forms;
 
@@ -184,15 +185,18 @@ namespace ElbeRio
                     {
                         Plot = new OxyPlot.PlotModel()
                         {
-                            Background = BelroVik.ColorHelpers.Color.AppFrameworkMainColor.ToOxyColor(),
+                            Background = BelroVik.ColorHelpers.Color.AppFrameworkMainColor.ToOxyColor()
+                        };
+                        Plot.Legends.Add(new OxyPlot.Legends.Legend
+                        {
                             LegendPlacement = LegendPlacement.Outside,
                             LegendOrientation = LegendOrientation.Horizontal,
                             LegendPosition = LegendPosition.BottomCenter
-                        };
+                        });
                         Plot.Axes.Add(new LinearAxis()
                         {
                             Position = AxisPosition.Left,
-                            Title = Resources.ElevationGain,
+                            Title = Properties.Resources.ElevationGain,
                             Unit = BelroVik.MathHelper.GetMetersUnits(),
 
                             MaximumPadding = 0.1
@@ -236,15 +240,18 @@ namespace ElbeRio
                     {
                         Plot = new OxyPlot.PlotModel()
                         {
-                            Background = BelroVik.ColorHelpers.Color.AppFrameworkMainColor.ToOxyColor(),
+                            Background = BelroVik.ColorHelpers.Color.AppFrameworkMainColor.ToOxyColor()
+                        };
+                        Plot.Legends.Add(new OxyPlot.Legends.Legend
+                        {
                             LegendPlacement = LegendPlacement.Outside,
                             LegendOrientation = LegendOrientation.Horizontal,
                             LegendPosition = LegendPosition.BottomCenter
-                        };
+                        });
                         Plot.Axes.Add(new LinearAxis()
                         {
                             Position = AxisPosition.Left,
-                            Title = Resources.Speed,
+                            Title = Properties.Resources.Speed,
                             Unit = BelroVik.MathHelper.GetSpeedUnits(),
 
                             MaximumPadding = 0.1
@@ -295,21 +302,21 @@ namespace ElbeRio
         {
             ToolbarItems.Clear();
             var itemSettings = new ToolbarItem(
-                                    Resources.Settings,
+                                    Properties.Resources.Settings,
                                     "ic_action_core_overflow.png",
                                     async () =>
                                     {
-                                        var colorOn = Resources.ColorSpeedMap.ToUpper() + " +";
-                                        var colorOff = Resources.ColorSpeedMap.ToUpper();
+                                        var colorOn = Properties.Resources.ColorSpeedMap.ToUpper() + " +";
+                                        var colorOff = Properties.Resources.ColorSpeedMap.ToUpper();
 
                                         var selection =
                                             await
-                                                DisplayActionSheet(Resources.Menu.ToUpper(),
-                                                                   Resources.Cancel.ToUpper(), null,
+                                                DisplayActionSheet(Properties.Resources.Menu.ToUpper(),
+                                                                   Properties.Resources.Cancel.ToUpper(), null,
                                                                    new[]
                                                                    { 
-                                                                       Resources.EnterWorkout.ToUpper(),
-                                                                       Resources.MapView.ToUpper()
+                                                                       Properties.Resources.EnterWorkout.ToUpper(),
+                                                                       Properties.Resources.MapView.ToUpper()
                                                                    });
                                         if (selection == colorOn || selection == colorOff)
                                         {
@@ -320,7 +327,7 @@ namespace ElbeRio
                                             map.Refresh();
                                             return;
                                         }
-                                        else if (selection == Resources.MapView.ToUpper())
+                                        else if (selection == Properties.Resources.MapView.ToUpper())
                                         {
                                             CurrentPage = mapsPage;
                                             if (map.MapType == MapType.Street)
@@ -332,7 +339,7 @@ namespace ElbeRio
 
                                             return;
                                         }
-                                        else if (selection == Resources.EnterWorkout.ToUpper())
+                                        else if (selection == Properties.Resources.EnterWorkout.ToUpper())
                                         {
                                             if (!CommonState.Account.IsRegistrationComplete)
                                             {

@@ -69,7 +69,7 @@ namespace ElbeRio
 				// Add activity
 				_activityToolbarItem = new ToolbarItem(activityName, activityImage, async () =>
 				{
-					await Navigation.PushAsync(new ActivitySelectorPage(addingActivity: false));
+					await Navigation.PushAsync(new ActivitySelectorPage(isInputActivity: false));
 				}, ToolbarItemOrder.Default, 0);
 				this.ToolbarItems.Add(_activityToolbarItem);
 			}

@@ -10,12 +10,6 @@ namespace ElbeRio
 {
 	public partial class SensorDetailsPage : TabbedPage
 	{
-	    public SensorDetailsPage ()
-		{
-			InitializeComponent ();
-		    BindingContext = new ObservableCollection<object>();
-		}
-
 		private static string IconFontFamily
 		{
 			get
@@ -35,17 +29,6 @@ namespace ElbeRio
 		private static string Translate(string text)
 		{
 			return (string)((IMarkupExtension)new TranslateExtension { Text = text }).ProvideValue(null);
-		}
-
-		private IValueConverter FindConverter(string key)
-		{
-			object value;
-			if (Resources != null && Resources.TryGetValue(key, out value))
-				return value as IValueConverter;
-			if (Application.Current != null && Application.Current.Resources != null
-				&& Application.Current.Resources.TryGetValue(key, out value))
-				return value as IValueConverter;
-			return null;
 		}
 
 		private static Label CreateIconLabel(string glyph)
@@ -93,7 +76,7 @@ namespace ElbeRio
 			};
 		}
 
-		private ViewCell CreateSensorItemCell()
+		private ViewCell CreateJumpItemCell()
 		{
 			var deleteItem = new MenuItem
 			{

@@ -8,15 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ElbeRio
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SensorDetailsPage : TabbedPage
     {
-        // Constructor
-        public SensorDetailsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Template of a sensor item: turns and jumps with their captions
         /// and a context action to delete the item.
@@ -124,16 +117,6 @@ namespace ElbeRio
                 cell.View = egGrid;
                 return cell;
             });
-        }
-
-        /// <summary>
-        /// Get the translated text of the given key
-        /// </summary>
-        /// <param name="text"></param>
-        /// <returns></returns>
-        private static string Translate(string text)
-        {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = text }).ProvideValue(null);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace ElbeRio
 	{
 	    private enum ChartMode
 	    {
+	        Scores,
 	        Stress,
 	        GForceTurns,
 	        GForceJumps

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using ElbeRio.Properties;
 using BelroVik;
+using ColorHelpers = BelroVik.ColorHelpers;
 using SensorKitSDK;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -17,7 +18,6 @@ using TimeSeriesChart = Microcharts.LineChart;
 
 namespace ElbeRio
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SensorDetailsPage : TabbedPage
     {
         Microcharts.Chart _maxvsavgChart;
@@ -151,6 +151,10 @@ namespace ElbeRio
 
         protected override async void OnAppearing()
         {
+            base.OnAppearing();
+            await Sensor?.LoadLastHistoryAsync();
+
+            UpdateViews(false);
             if (!hasRefreshed)
             {
                 hasRefreshed = true;
@@ -232,7 +236,7 @@ namespace ElbeRio
                 this.sensorTurnsView.IsVisible = true;
                 this.sensorJumpsView.IsVisible = false;
                 this.sensorSummaryView.IsVisible = false;
-                this.chartTitle.Text = Resources.Turns;
+                this.chartTitle.Text = Properties.Resources.Turns;
             }
             else if (currentSensorItemType == SensorItemTypes.Summary)
             {
@@ -241,7 +245,7 @@ namespace ElbeRio
                 this.sensorSummaryView.IsVisible = true;
                 this.sensorTurnsView.IsVisible = false;
                 this.sensorJumpsView.IsVisible = false;
-                this.chartTitle.Text = Resources.History;
+                this.chartTitle.Text = Properties.Resources.History;
             }
             else if (currentSensorItemType == SensorItemTypes.Jump)
             {
@@ -250,7 +254,7 @@ namespace ElbeRio
                 this.sensorSummaryView.IsVisible = false;
                 this.sensorTurnsView.IsVisible = false;
                 this.sensorJumpsView.IsVisible = true;
-                this.chartTitle.Text = Resources.Jumps;
+                this.chartTitle.Text = Properties.Resources.Jumps;
             }
 
             this.UpdatePlots();
@@ -271,7 +275,7 @@ namespace ElbeRio
             var sender_ = (MenuItem)sender;
             if (sender_.CommandParameter is SensorItem item)
             {
-                var result = await this.DisplayAlert(Resources.Delete, Resources.zConfirm, Resources.OK, Resources.Cancel);
+                var result = await this.DisplayAlert(Properties.Resources.Delete, Properties.Resources.zConfirm, Properties.Resources.OK, Properties.Resources.Cancel);
                 if (result == true)
                 {
                     await Sensor.DeleteAsync(item);
@@ -285,24 +289,24 @@ namespace ElbeRio
         {
             ToolbarItems.Clear();
 
-            var info = new ToolbarItem(Resources.Settings, "ic_action_core_overflow.png", async () =>
+            var info = new ToolbarItem(Properties.Resources.Settings, "ic_action_core_overflow.png", async () =>
             {
-                var result = await this.DisplayActionSheet(Resources.Menu.ToUpper(), Resources.Cancel.ToUpper(), null, new string[] { Resources.AutoUpdates.ToUpper(), Resources.Logger.ToUpper(), Resources.Stop.ToUpper() });
-                if (result == Resources.Logger.ToUpper())
+                var result = await this.DisplayActionSheet(Properties.Resources.Menu.ToUpper(), Properties.Resources.Cancel.ToUpper(), null, new string[] { Properties.Resources.AutoUpdates.ToUpper(), Properties.Resources.Logger.ToUpper(), Properties.Resources.Stop.ToUpper() });
+                if (result == Properties.Resources.Logger.ToUpper())
                 {
-                    var confirmed = await this.DisplayAlert(Resources.Sensor, Resources.SwitchSensorToLogging, Resources.Yes, Resources.Cancel);
+                    var confirmed = await this.DisplayAlert(Properties.Resources.Sensor, Properties.Resources.SwitchSensorToLogging, Properties.Resources.Yes, Properties.Resources.Cancel);
                     if (confirmed == true)
                     {
                         await Sensor.Instance.SetLogging(true);
                     }
                 }
-                else if (result == Resources.Stop.ToUpper())
+                else if (result == Properties.Resources.Stop.ToUpper())
                 {
                     await Sensor.Instance.SetLogging(false);
                 }
-                else if (result == Resources.AutoUpdates.ToUpper())
+                else if (result == Properties.Resources.AutoUpdates.ToUpper())
                 {
-                    var confirmed = await this.DisplayAlert(Resources.Sensor, Resources.SwitchSensorAutoUpdates, Resources.Yes, Resources.Cancel);
+                    var confirmed = await this.DisplayAlert(Properties.Resources.Sensor, Properties.Resources.SwitchSensorAutoUpdates, Properties.Resources.Yes, Properties.Resources.Cancel);
                     if (confirmed == true)
                     {
                         await Sensor.Instance.SetAutoUpdates(true);
@@ -525,7 +529,7 @@ namespace ElbeRio
                         Color = ColorHelpers.Color.AppFrameworkLightColor.ToFormsColor().ToSKColor()
                     },
                 };
-            var chart = new GaugeChart { Entries = entries, LabelTextSize = 24, Caption = Resources.Stress};
+            var chart = new GaugeChart { Entries = entries, LabelTextSize = 24, Caption = Properties.Resources.Stress};
             return chart;
         }
     }

@@ -5,7 +5,7 @@ namespace ElbeRio
 {
     public partial class TrainingPlanDetailsPage : TabbedPage
     {
-        internal object LoadDataTemplate()
+        internal object CreateActivityCell()
         {
             var activityImage = new Image { HeightRequest = 32d };
             activityImage.SetBinding(Image.SourceProperty, new Binding("Current.activityType.image"));

@@ -10,6 +10,11 @@ namespace ElbeRio
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SensorDetailsPage : TabbedPage
     {
+        private ContentPage sensorPage;
+        private Picker tagPicker;
+        private ListView reportView, sensorTurnsView, sensorJumpsView, sensorSummaryView;
+        private Label chartTitle;
+
         public SensorDetailsPage()
         {
             InitializeComponent();            
@@ -290,8 +295,8 @@ namespace ElbeRio
             reportView.GroupDisplayBinding = new Binding("Key");
             reportView.SetBinding(ListView.IsRefreshingProperty, "IsRefreshing");
             reportView.ItemTapped += reportView_ItemTapped;
-            reportView.GroupHeaderTemplate = new DataTemplate(new ReportGroupHeaderTemplate { root = this }.LoadDataTemplate);
-            reportView.ItemTemplate = new DataTemplate(new ReportItemTemplate { root = this }.LoadDataTemplate);
+            reportView.GroupHeaderTemplate = CreateHeaderTemplate();
+            reportView.ItemTemplate = CreateValueTemplate();
             Grid.SetRow(reportView, 3);
             sensorGrid.Children.Add(reportView);
 
@@ -360,20 +365,20 @@ namespace ElbeRio
             sensorTurnsView.IsVisible = false;
             sensorTurnsView.VerticalOptions = LayoutOptions.Start;
             sensorTurnsView.RowHeight = 75;
-            sensorTurnsView.ItemTemplate = new DataTemplate(new SensorTurnTemplate { root = this }.LoadDataTemplate);
+            sensorTurnsView.ItemTemplate = new DataTemplate(CreateTurnItemCell);
             Grid.SetRow(sensorTurnsView, 2);
             historyGrid.Children.Add(sensorTurnsView);
 
             sensorJumpsView.IsVisible = false;
             sensorJumpsView.VerticalOptions = LayoutOptions.Start;
             sensorJumpsView.RowHeight = 75;
-            sensorJumpsView.ItemTemplate = new DataTemplate(new SensorJumpTemplate { root = this }.LoadDataTemplate);
+            sensorJumpsView.ItemTemplate = new DataTemplate(CreateJumpItemCell);
             Grid.SetRow(sensorJumpsView, 2);
             historyGrid.Children.Add(sensorJumpsView);
 
             sensorSummaryView.VerticalOptions = LayoutOptions.Start;
             sensorSummaryView.RowHeight = 75;
-            sensorSummaryView.ItemTemplate = new DataTemplate(new SensorSummaryTemplate { root = this }.LoadDataTemplate);
+            sensorSummaryView.ItemTemplate = CreateSensorItemTemplate();
             Grid.SetRow(sensorSummaryView, 2);
             historyGrid.Children.Add(sensorSummaryView);
 

@@ -3,20 +3,9 @@ using Xamarin.Forms.Xaml;
 
 namespace ElbeRio
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class TrainingPlanDetailsPage : TabbedPage
 	{		
-		public TrainingPlanDetailsPage ()
-		{
-            ItemSelectedCommand = new Command<object>((eventObj) =>
-            {
-                ((TrainingPlanDetailsTemplate)CurrentPage)?.RefreshView();
-            });
-
-            InitializeComponent ();
-		}
-
-        private DataTemplate CreateItemTemplate()
+        private DataTemplate CreateReportCell()
         {
             return new DataTemplate(() =>
             {

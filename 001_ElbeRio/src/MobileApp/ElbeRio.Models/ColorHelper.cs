@@ -1,5 +1,7 @@
 using System;
+#if __ANDROID__
 using Android.Graphics;
+#endif
 using BelroVik.ColorHelpers;
 
 namespace BelroVik.ColorHelpers
@@ -35,6 +37,7 @@ namespace BelroVik.ColorHelpers
             return Xamarin.Forms.Color.FromRgb((int)(255 * this.R), (int)(255 * this.G), (int)(255 * this.B));
         }
 
+#if __ANDROID__
         public Android.Graphics.Color ToAndroidColor()
         {
             return Android.Graphics.Color.Rgb((int)(255 * this.R), (int)(255 * this.G), (int)(255 * this.B));
@@ -44,6 +47,7 @@ namespace BelroVik.ColorHelpers
         {
             return color.ToAndroidColor();
         }
+#endif
 
         public OxyPlot.OxyColor ToOxyColor()
         {

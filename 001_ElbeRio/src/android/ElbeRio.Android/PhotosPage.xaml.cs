@@ -97,7 +97,7 @@ namespace ElbeRio
             try
             {
                 if (App.CroppedImage != null && _filePath != null)
-                    await Navigation.PushAsync(new PhotoDetailsPage(App.CroppedImage, DateTimeOffset.Now, _filePath));
+                    await Navigation.PushAsync(new PhotoDetailsPage(App.CroppedImage, DateTimeOffset.Now, _filePath, null));
             }
             catch (Exception)
             { }

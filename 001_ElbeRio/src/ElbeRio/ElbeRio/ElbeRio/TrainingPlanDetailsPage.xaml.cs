@@ -163,7 +163,7 @@ namespace ElbeRio
             };
             reportView.SetBinding(ListView.ItemsSourceProperty, "Items");
             reportView.ItemTapped += reportView_ItemTapped;
-            reportView.ItemTemplate = new DataTemplate(CreateReportCell);
+            reportView.ItemTemplate = CreateReportCell();
 
             var highlightsGrid = new Grid
             {

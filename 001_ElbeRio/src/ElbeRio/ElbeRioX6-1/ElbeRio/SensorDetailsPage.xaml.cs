@@ -10,7 +10,6 @@ using SkiaSharp;
 
 namespace ElbeRio
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SensorDetailsPage : TabbedPage
 	{
         public static readonly BindableProperty SensorProperty =
@@ -18,14 +17,6 @@ namespace ElbeRio
 
      public static readonly BindableProperty ReportProperty =
             BindableProperty.Create("Report", typeof(ReportingModel), typeof(SensorDetailsPage), default(ReportingModel), BindingMode.TwoWay);
-
-        protected async override void OnAppearing()
-        {
-			base.OnAppearing();
-            await Sensor?.LoadLastHistoryAsync();
-
-            UpdateViews(false);
-        }
 
         private IValueConverter FindConverter(string key)
         {

@@ -7,6 +7,7 @@ using Microcharts;
 using SkiaSharp;
 using SkiaSharp.Views.Android;
 using SkiaSharp.Views.Forms;
+using ColorHelpers = BelroVik.ColorHelpers;
 
 namespace ElbeRio
 {

@@ -1,6 +1,7 @@
 using System;
 using OxyPlot;
 using OxyPlot.Axes;
+using OxyPlot.Legends;
 using OxyPlot.Series;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -179,11 +180,14 @@ namespace ElbeRio
                     {
                         Plot = new PlotModel
                         {
-                            Background = Color.AppFrameworkMainColor.ToOxyColor(), 
+                            Background = Color.AppFrameworkMainColor.ToOxyColor()
+                        };
+                        Plot.Legends.Add(new Legend
+                        {
                             LegendPlacement = LegendPlacement.Outside, 
                             LegendOrientation = LegendOrientation.Horizontal, 
                             LegendPosition = LegendPosition.BottomCenter
-                        };
+                        });
 
                         Plot.Axes.Add(new LinearAxis
                         {
@@ -218,7 +222,7 @@ namespace ElbeRio
                             DataFieldX = "DistanceConverted", 
                             DataFieldY = "AltitudeConverted", 
                             Limit = minValueY, 
-                            Smooth = true, 
+                            InterpolationAlgorithm = InterpolationAlgorithms.CatmullRomSpline, 
                             StrokeThickness = 2, 
                             MarkerSize = 1 
                         });
@@ -230,11 +234,14 @@ namespace ElbeRio
                     {
                         Plot = new PlotModel
                         {
-                            Background = Color.AppFrameworkMainColor.ToOxyColor(), 
+                            Background = Color.AppFrameworkMainColor.ToOxyColor()
+                        };
+                        Plot.Legends.Add(new Legend
+                        {
                             LegendPlacement = LegendPlacement.Outside, 
                             LegendOrientation = LegendOrientation.Horizontal, 
                             LegendPosition = LegendPosition.BottomCenter
-                        };
+                        });
 
                         Plot.Axes.Add(new LinearAxis
                         {
@@ -269,7 +276,7 @@ namespace ElbeRio
                             DataFieldX = "DistanceConverted", 
                             DataFieldY = "SpeedConverted", 
                             Limit = minValueY, 
-                            Smooth = true, 
+                            InterpolationAlgorithm = InterpolationAlgorithms.CatmullRomSpline, 
                             StrokeThickness = 2, 
                             MarkerSize = 1 
                         });

@@ -11,11 +11,6 @@ namespace ElbeRio
 {
     public partial class TrainingPlanDetailsPage : TabbedPage
     {
-        public static readonly BindableProperty CanStartProperty =
-            BindableProperty.Create(nameof(CanStart), typeof(bool), typeof(TrainingPlanDetailsPage), false, BindingMode.OneWayToSource);
-
-
-
         protected override async void OnAppearing()
         {
             base.OnAppearing();

@@ -17,7 +17,6 @@ using ElbeRio.Properties;
 
 namespace ElbeRio
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TrainingPlanDetailsPage : TabbedPage
 	{
 		public TrainingPackage Plan { 
@@ -140,10 +139,6 @@ namespace ElbeRio
 			}
 		}
 
-		protected override async void OnAppearing()
-		{
-		}
-
 		void UpdateActivityList(StackLayout panel, IEnumerable<String> activityList)
 		{
 			panel.Children.Clear();
@@ -171,7 +166,7 @@ namespace ElbeRio
 
 			if (CommonState.IsTrackingOn)
 			{
-				var answer = await this.DisplayAlert(Resources.Warning, Resources.WorkoutInProgressStop, Resources.OK, Resources.Cancel);
+				var answer = await this.DisplayAlert(Properties.Resources.Warning, Properties.Resources.WorkoutInProgressStop, Properties.Resources.OK, Properties.Resources.Cancel);
 				if (!answer)
 					return;
 

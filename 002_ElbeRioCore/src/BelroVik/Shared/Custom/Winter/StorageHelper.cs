@@ -12,6 +12,7 @@ using System.Globalization;
 using System.Net.Http.Headers;
 using Plugin.Settings.Abstractions;
 using System.IO.Compression;
+using FileAccess = PCLStorage.FileAccess;
 
 namespace BelroVik
 {

@@ -1,0 +1,8 @@
+namespace ElbeRio
+{
+    public enum ChartType
+    {
+        Elevation,
+        Speed
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElbeRio
+{
+    public interface ILoginManager
+    {
+        void ShowMainPage();
+    }
+}

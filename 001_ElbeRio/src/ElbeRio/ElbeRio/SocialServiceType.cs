@@ -1,0 +1,9 @@
+namespace ElbeRio
+{
+    public enum SocialServiceType
+    {
+        Facebook,
+        Twitter,
+        LiveConnect
+    }
+}

@@ -1,0 +1,4 @@
+namespace ElbeRio
+{
+    public delegate void RefreshMapViewHandler();
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelroVik;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace ElbeRio
+{
+	public class LikeUnlikeImageConverter : IValueConverter
+	{
+		#region IValueConverter implementation
+
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			var arr = value as IEnumerable<DailyPicComments>;
+
+			if (arr != null && arr.Any(c => c.userId == CommonState.Account.UserProfile.userId && c.comment == null))
+				return "unlike.png";
+			return "like.png";
+		}
+
+		#endregion
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return value;
+		}
+	}
+}

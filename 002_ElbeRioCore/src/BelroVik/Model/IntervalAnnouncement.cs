@@ -1,0 +1,13 @@
+namespace BelroVik
+{
+    public enum IntervalAnnouncement
+    {
+        IntervalStarted,
+        IntervalCompleted,
+        CurrentInterval,
+        Prepare,
+        KeepItUp,
+        SlowDown,
+        SpeedUp
+    }
+}

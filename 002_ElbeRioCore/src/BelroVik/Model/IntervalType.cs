@@ -1,0 +1,7 @@
+namespace BelroVik
+{
+    public static class IntervalType
+    {
+        public const int Time = (int)IntervalTypes.Time;
+    }
+}

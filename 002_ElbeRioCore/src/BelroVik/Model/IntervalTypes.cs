@@ -1,0 +1,8 @@
+namespace BelroVik
+{
+    public enum IntervalTypes
+    {
+        Time,
+        Distance
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelroVik
+{
+    public enum PaceTypes
+    {
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace BelroVik
+{
+    public interface IAppHelper
+    {
+        Task InstallDataFolderAsync(string folder);
+        string GetResourceFolder(string folder);
+    }
+}

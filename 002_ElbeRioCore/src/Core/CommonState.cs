@@ -1,0 +1,151 @@
+using System;
+using System.Globalization;
+using Microsoft.WindowsAzure.MobileServices;
+
+namespace BelroVik
+{
+    /// <summary>
+    /// The app's shared state: names and addresses, the models, the backend tables and the app-wide events.
+    /// </summary>
+    public static class CommonState
+    {
+        public static string shortAppName = "ElbeRio";
+        public static string longAppName = "ElbeRio";
+        public static int appId = 0;
+        public static string Platform = "adr|" + shortAppName.ToLower();
+        public static string PlatformName = "android";
+        public static string[] DEFAULT_LANGUAGES = { "en" };
+        public static string webSite = "https://www.elberio.example";
+        public static string dataFolder = "data";
+        public static string mobileServicesPrefix = "elberio";
+        public static string twitterConsumerKey = "";
+        public static string twitterConsumerSecret = "";
+
+        // Servers on this machine; the phone sets the addresses
+        public static string API_ROUTES
+        {
+            get { return Environment.GetEnvironmentVariable("ELBERIO_API_ROUTES") ?? "http://127.0.0.1:5080/"; }
+        }
+        public static string API_ROUTES_KEY = "elberio-routes";
+        public static string cdnUrl
+        {
+            get { return (Environment.GetEnvironmentVariable("ELBERIO_CDN") ?? "http://127.0.0.1:5080/").TrimEnd('/'); }
+        }
+
+        public static AccountModel Account { get; set; }
+        public static SettingsModel Settings { get; set; }
+        public static Licensing License { get; set; }
+        public static LocationModel LocationData { get; set; }
+        public static ActivityTypeModel Activity { get; set; }
+        public static MotionModel Motion { get; set; }
+        public static AchievementModel Achievements { get; set; }
+        public static AccelerometerModel AccelerometerData { get; set; }
+        public static SnowReportModel SnowReportViewModel { get; set; }
+        public static IAppHelper AppHelper { get; set; }
+
+        public static bool IsOnline { get; set; } = true;
+        public static bool IsTrackingOn { get; set; }
+        public static bool IsTrackingPaused { get; set; }
+        public static bool IsDataLoaded { get; set; }
+
+        #region Units
+        public static MeasurementUnits CurrentUnits { get; set; }
+
+        public static bool IsImperial
+        {
+            get { return CurrentUnits == MeasurementUnits.Imperial; }
+        }
+
+        // The units the user forced, otherwise those of the region
+        public static void SetUnits()
+        {
+            switch (Settings.ForceUnits)
+            {
+                case ForceUnitsEnum.Imperial:
+                    CurrentUnits = MeasurementUnits.Imperial;
+                    break;
+                case ForceUnitsEnum.Metric:
+                    CurrentUnits = MeasurementUnits.Metric;
+                    break;
+                default:
+                    CurrentUnits = RegionInfo.CurrentRegion.IsMetric ? MeasurementUnits.Metric : MeasurementUnits.Imperial;
+                    break;
+            }
+        }
+        #endregion
+
+        #region Backend
+        public static MobileServiceClient MobileService { get; set; } = new MobileServiceClient(API_ROUTES);
+
+        public static IMobileServiceTable<Profile> _profilesTable = MobileService.GetTable<Profile>();
+        public static IMobileServiceTable<Team> _teamsTable = MobileService.GetTable<Team>();
+        public static IMobileServiceTable<UserLifetimeSummary> _userLifetimeSummaryTable = MobileService.GetTable<UserLifetimeSummary>();
+        public static IMobileServiceTable<Lap> _lapsTable = MobileService.GetTable<Lap>();
+        public static IMobileServiceTable<LapDailySummary> _lapDailySummary = MobileService.GetTable<LapDailySummary>();
+        public static IMobileServiceTable<LocationSources> _locationSourcesTable = MobileService.GetTable<LocationSources>();
+        public static IMobileServiceTable<TrainingPackage> _trainingPackageTable = MobileService.GetTable<TrainingPackage>();
+        public static IMobileServiceTable<TrainingProgress> _trainingProgressTable = MobileService.GetTable<TrainingProgress>();
+        public static IMobileServiceTable<Leaderboard> _leaderboardTable = MobileService.GetTable<Leaderboard>();
+        public static IMobileServiceTable<LeaderboardActivity> _leaderboardActivityTable = MobileService.GetTable<LeaderboardActivity>();
+        public static IMobileServiceTable<Orders> _orderTable = MobileService.GetTable<Orders>();
+        public static IMobileServiceTable<RemoteSettings> _remoteSettingsTable = MobileService.GetTable<RemoteSettings>();
+        #endregion
+
+        #region Events the app hooks (speech, posting, messages)
+        public static event Action<object, string> MessageSent;
+        public static void OnMessageSent(object sender, string message)
+        {
+            MessageSent?.Invoke(sender, message);
+        }
+
+        public static event Action<Interval, IntervalSegment, IntervalAnnouncement> SpeakIntervalStart;
+        public static void OnSpeakIntervalStart(Interval interval, IntervalSegment segment, IntervalAnnouncement announcement)
+        {
+            SpeakIntervalStart?.Invoke(interval, segment, announcement);
+        }
+
+        public static event Action<ActivityType> SpeakActivityStart;
+        public static void OnSpeakActivityStart(ActivityType activity)
+        {
+            SpeakActivityStart?.Invoke(activity);
+        }
+
+        public static event Action<MetricsModel, Lap> SpeakActivity;
+        public static void OnSpeakActivity(MetricsModel activityMetrics, Lap lap)
+        {
+            SpeakActivity?.Invoke(activityMetrics, lap);
+        }
+
+        public static event Action<MetricsModel, Lap> PostActivity;
+        public static void OnPostActivity(MetricsModel activityMetrics, Lap lap)
+        {
+            PostActivity?.Invoke(activityMetrics, lap);
+        }
+
+        public static event Action<Route> PostRoute;
+        public static void OnPostRoute(Route route)
+        {
+            PostRoute?.Invoke(route);
+        }
+
+        public static event Action<ActivityType> ActivityChanged;
+        public static void OnActivityChanged(ActivityType activity)
+        {
+            ActivityChanged?.Invoke(activity);
+        }
+
+        public static event Action TrainingProgressChanged;
+        public static void OnTrainingProgressChanged()
+        {
+            TrainingProgressChanged?.Invoke();
+        }
+
+        // Summary of the last lap (null: cleared) for the app's statistics display
+        public static event Action<LapDailySummary> DisplayStatisticsUpdated;
+        public static void UpdateDisplayStatistics(LapDailySummary summary)
+        {
+            DisplayStatisticsUpdated?.Invoke(summary);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelroVik
+{
+    public enum ForceUnitsEnum
+    {
+        None,
+        Metric,
+        Imperial
+    }
+}

@@ -1,0 +1,8 @@
+namespace BelroVik
+{
+    public interface IUser
+    {
+        string userId { get; }
+        string name { get; }
+    }
+}

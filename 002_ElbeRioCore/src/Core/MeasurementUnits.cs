@@ -1,0 +1,9 @@
+namespace BelroVik
+{
+    public enum MeasurementUnits
+    {
+        Metric,
+        Imperial,
+        Nautical
+    }
+}

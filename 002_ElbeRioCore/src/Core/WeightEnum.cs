@@ -1,0 +1,10 @@
+namespace BelroVik
+{
+    public enum WeightEnum
+    {
+        Underweight,
+        Normal,
+        Overweight,
+        Obese
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElbeRio
+{
+    public interface ISpeak
+    {
+        void SpeakLanguageOrDefault(string message);
+    }
+}

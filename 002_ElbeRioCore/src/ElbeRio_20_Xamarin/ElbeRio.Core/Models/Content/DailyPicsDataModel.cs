@@ -1,0 +1,335 @@
+using Microsoft.WindowsAzure.MobileServices;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using PCLStorage;
+
+namespace BelroVik
+{
+    /// <summary>
+    /// Photos of the day: the feeds of the user, friends and resorts, likes and comments, hash tags.
+    /// Pictures are kept in the local folder "daypics" and listed in "missing" until uploaded.
+    /// </summary>
+    public class DailyPicsDataModel : ViewModel
+    {
+        public static string picsFolder = "daypics";
+        private static string _missingFile = "missing";
+
+        private IMobileServiceTable<DailyPics> _dailyPicsTable;
+        private IMobileServiceTable<DailyPicTags> _dailyPicTagsTable;
+        private IMobileServiceTable<DailyPicTagSummary> _dailyPicTagSummaryTable;
+        private IMobileServiceTable<DailyPicComments> _dailyPicCommentsTable;
+
+        private bool _isUploading;
+
+        public DailyPicsDataModel()
+        {
+            _dailyPicsTable = CommonState.MobileService.GetTable<DailyPics>();
+            _dailyPicTagsTable = CommonState.MobileService.GetTable<DailyPicTags>();
+            _dailyPicTagSummaryTable = CommonState.MobileService.GetTable<DailyPicTagSummary>();
+            _dailyPicCommentsTable = CommonState.MobileService.GetTable<DailyPicComments>();
+        }
+
+        #region Feeds
+
+        public async Task<MobileServiceCollection<DailyPics, DailyPics>> LoadDailyPics(string userId, DateTimeOffset date)
+        {
+            try
+            {
+                var start = new DateTimeOffset(date.Date, date.Offset);
+                var end = start.AddDays(1);
+                return await _dailyPicsTable
+                    .Where(p => p.userId == userId && p.activityTime >= start && p.activityTime < end)
+                    .OrderByDescending(p => p.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        public async Task<MobileServiceCollection<DailyPics, DailyPics>> LoadUserPics(string userId)
+        {
+            try
+            {
+                return await _dailyPicsTable.Where(p => p.userId == userId).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        public async Task<MobileServiceCollection<DailyPics, DailyPics>> LoadResortPics(int resortId)
+        {
+            try
+            {
+                return await _dailyPicsTable.Where(p => p.resortId == resortId).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        /// <summary>
+        /// Pictures of the user and of the user's friends.
+        /// </summary>
+        public async Task<MobileServiceCollection<DailyPics, DailyPics>> LoadAllFriendsPics()
+        {
+            try
+            {
+                var userIds = new List<string> { CommonState.Account.UserProfile.userId };
+                if (CommonState.Account.Teams != null)
+                {
+                    userIds.AddRange(CommonState.Account.Teams.Items.Select(t => t.userId));
+                }
+                return await _dailyPicsTable.Where(p => userIds.Contains(p.userId)).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        #endregion
+
+        #region Tags
+
+        public async Task<MobileServiceCollection<DailyPicTags, DailyPicTags>> LoadPicsByTag(string hashTag)
+        {
+            try
+            {
+                return await _dailyPicTagsTable.Where(t => t.hashTag == hashTag).OrderByDescending(t => t.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        /// <summary>
+        /// The most used hash tags.
+        /// </summary>
+        public async Task<MobileServiceCollection<DailyPicTagSummary, DailyPicTagSummary>> LoadTop()
+        {
+            try
+            {
+                return await _dailyPicTagSummaryTable.OrderByDescending(t => t.tagCount).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        /// <summary>
+        /// Hash tags containing the search text.
+        /// </summary>
+        public async Task<IEnumerable> SearchAsync(string search)
+        {
+            try
+            {
+                var s = search.Trim().TrimStart('#').ToLower();
+                return await _dailyPicTagSummaryTable
+                    .Where(t => t.hashTag != null && t.hashTag.ToLower().Contains(s))
+                    .OrderByDescending(t => t.tagCount).ToListAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        public static IEnumerable<string> GetHashTags(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return Enumerable.Empty<string>();
+            return Regex.Matches(text, @"#\w+").Cast<Match>().Select(m => m.Value.ToLower()).Distinct();
+        }
+
+        private async Task InsertTagsAsync(DailyPics pic)
+        {
+            foreach (var hashTag in GetHashTags(pic.description))
+            {
+                await _dailyPicTagsTable.InsertAsync(new DailyPicTags
+                {
+                    picId = pic.id,
+                    hashTag = hashTag,
+                    userId = pic.userId,
+                    activityTime = pic.activityTime,
+                    resortId = pic.resortId,
+                    fileName = pic.fileName,
+                    fileUrl = pic.fileUrl,
+                    latitude = pic.latitude,
+                    longitude = pic.longitude,
+                    description = pic.description,
+                    appId = pic.appId,
+                    name = pic.name,
+                    avatar = pic.avatar
+                });
+
+                var summary = (await _dailyPicTagSummaryTable.Where(t => t.hashTag == hashTag).Take(1).ToListAsync()).FirstOrDefault();
+                if (summary == null)
+                {
+                    await _dailyPicTagSummaryTable.InsertAsync(new DailyPicTagSummary { hashTag = hashTag, tagCount = 1 });
+                }
+                else
+                {
+                    summary.tagCount++;
+                    await _dailyPicTagSummaryTable.UpdateAsync(summary);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Likes and comments
+
+        public async Task<MobileServiceCollection<DailyPicComments, DailyPicComments>> LoadLikesAndCommentsAsync(string picId)
+        {
+            try
+            {
+                return await _dailyPicCommentsTable.Where(c => c.picId == picId).OrderBy(c => c.createdAt).ToCollectionAsync();
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        /// <summary>
+        /// Likes the pic (comment null) or comments on it.
+        /// </summary>
+        /// <returns>the new like or comment, null when it failed</returns>
+        public async Task<DailyPicComments> LikeOrCommentAsync(IDailyPic pic, string comment)
+        {
+            try
+            {
+                var item = new DailyPicComments
+                {
+                    picId = pic.id,
+                    userId = CommonState.Account.UserProfile.userId,
+                    name = CommonState.Account.UserProfile.name,
+                    avatar = CommonState.Account.UserProfile.userImage,
+                    comment = comment
+                };
+                await _dailyPicCommentsTable.InsertAsync(item);
+                await UpdateCountsAsync(item.picId);
+                return item;
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            return null;
+        }
+
+        public async Task UnlikeAsync(DailyPicComments like)
+        {
+            await DeleteCommentAsync(like);
+        }
+
+        public async Task DeleteCommentAsync(DailyPicComments comment)
+        {
+            try
+            {
+                await _dailyPicCommentsTable.DeleteAsync(comment);
+                await UpdateCountsAsync(comment.picId);
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+        }
+
+        /// <summary>
+        /// Stores the like and comment counts of the pic (a DailyPics or DailyPicTags row) from its comments.
+        /// </summary>
+        private async Task UpdateCountsAsync(string picId)
+        {
+            var comments = await _dailyPicCommentsTable.Where(c => c.picId == picId).LoadAllAsync(1000);
+            var likeCount = comments.Count(c => c.comment == null);
+            var commentCount = comments.Count - likeCount;
+
+            foreach (var pic in await _dailyPicsTable.Where(p => p.id == picId).ToListAsync())
+            {
+                pic.likeCount = likeCount;
+                pic.commentCount = commentCount;
+                await _dailyPicsTable.UpdateAsync(pic);
+            }
+            foreach (var tag in await _dailyPicTagsTable.Where(p => p.id == picId).ToListAsync())
+            {
+                tag.likeCount = likeCount;
+                tag.commentCount = commentCount;
+                await _dailyPicTagsTable.UpdateAsync(tag);
+            }
+        }
+
+        #endregion
+
+        #region Upload
+
+        /// <summary>
+        /// Saves the picture in the local pics folder and lists it as not uploaded yet.
+        /// </summary>
+        public static async Task SaveImageAsync(byte[] image, DailyPics pic)
+        {
+            try
+            {
+                var folder = await FileSystem.Current.LocalStorage.CreateFolderAsync(picsFolder, CreationCollisionOption.OpenIfExists);
+                using (var fs = await (await folder.CreateFileAsync(pic.fileName, CreationCollisionOption.ReplaceExisting)).OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
+                {
+                    await fs.WriteAsync(image, 0, image.Length);
+                    fs.Flush();
+                }
+
+                var missing = await JsonCache.GetFromCache<List<DailyPics>>(picsFolder, _missingFile) ?? new List<DailyPics>();
+                if (!missing.Any(p => p.fileName == pic.fileName))
+                {
+                    missing.Add(pic);
+                    await JsonCache.Set(picsFolder, _missingFile, missing);
+                }
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+        }
+
+        /// <summary>
+        /// Adds the pic to the DailyPics table with its hash tags and uploads the picture to the file url the service gave.
+        /// </summary>
+        public async Task UploadAsync(DailyPics pic)
+        {
+            if (!CommonState.Account.IsRegisteredAndAddedToDatabase || !CommonState.IsOnline)
+                return;
+
+            try
+            {
+                if (pic.id == null)
+                {
+                    await _dailyPicsTable.InsertAsync(pic);
+                    await InsertTagsAsync(pic);
+                }
+
+                if (!string.IsNullOrEmpty(pic.fileUrl))
+                {
+                    var folder = await FileSystem.Current.LocalStorage.CreateFolderAsync(picsFolder, CreationCollisionOption.OpenIfExists);
+                    await StorageHelper.UploadFileAsync(folder, pic.fileName, pic.fileUrl);
+                }
+
+                var missing = await JsonCache.GetFromCache<List<DailyPics>>(picsFolder, _missingFile);
+                if (missing != null && missing.RemoveAll(p => p.fileName == pic.fileName) > 0)
+                {
+                    await JsonCache.Set(picsFolder, _missingFile, missing);
+                }
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+        }
+
+        public async Task UploadMissingItemsAsync()
+        {
+            if (_isUploading)
+                return;
+
+            _isUploading = true;
+            try
+            {
+                var missing = await JsonCache.GetFromCache<List<DailyPics>>(picsFolder, _missingFile);
+                if (missing != null)
+                {
+                    foreach (var pic in missing)
+                    {
+                        await UploadAsync(pic);
+                    }
+                }
+            }
+            catch (Exception ex) { Logger.WriteLine(ex); }
+            finally
+            {
+                _isUploading = false;
+            }
+        }
+
+        #endregion
+    }
+}

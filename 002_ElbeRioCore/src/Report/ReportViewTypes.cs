@@ -1,0 +1,10 @@
+namespace BelroVik
+{
+    public enum ReportViewTypes
+    {
+        Today,
+        Week,
+        Month,
+        Last30
+    }
+}

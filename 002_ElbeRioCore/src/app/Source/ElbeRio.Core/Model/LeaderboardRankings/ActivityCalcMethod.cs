@@ -1,0 +1,8 @@
+namespace BelroVik
+{
+    public enum ActivityCalcMethod
+    {
+        Vertical,
+        Run
+    }
+}
