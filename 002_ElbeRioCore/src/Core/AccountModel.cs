@@ -52,6 +52,25 @@ namespace BelroVik
             }
         }
 
+        /// <summary>
+        /// The models of the user's own data, made anew when another user logs in.
+        /// </summary>
+        public void LoadUserModels()
+        {
+            string userId = UserProfile.userId;
+            LapSummary = new LapDailySummaryModel(userId);
+            Routes = new RouteDataModel(userId);
+            Training = new TrainingModel(userId);
+            LiveTracking = new TrackingLocationModel(userId);
+            AllTracking = new TrackingLocationModel(userId);
+            Body = new BodyMetricsModel(userId);
+            Pics = new DailyPicsDataModel();
+            Teams = new TeamModel();
+            Sensors = new SensorsModel();
+            StepReport = new ReportingModel();
+            StepReport.InitSteps();
+        }
+
         public Profile UserProfile
         {
             get { return _userProfile; }
@@ -207,6 +226,7 @@ namespace BelroVik
                 UserProfile = profile;
                 IsOnline = true;
                 OnAccountLoaded();
+                LoadUserModels();
                 return null;
             }
             catch (Exception ex)

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Microsoft.WindowsAzure.MobileServices;
+using Xamarin.Forms;
 
 namespace BelroVik
 {
@@ -30,6 +31,30 @@ namespace BelroVik
         public static string cdnUrl
         {
             get { return (Environment.GetEnvironmentVariable("ELBERIO_CDN") ?? "http://127.0.0.1:5080/").TrimEnd('/'); }
+        }
+
+        static CommonState()
+        {
+            Init();
+        }
+
+        /// <summary>
+        /// The app's start: the models, in the order in which they read each other, and the licence.
+        /// </summary>
+        public static void Init()
+        {
+            Settings = new SettingsModel();
+            SetUnits();
+            License = new Licensing();
+            Activity = new ActivityTypeModel();
+            SnowReportViewModel = new SnowReportModel();
+            Account = new AccountModel();
+            LocationData = new LocationModel(DependencyService.Get<ILocationProvider>());
+            Motion = new MotionModel(DependencyService.Get<IStepProvider>());
+            AccelerometerData = new AccelerometerModel(DependencyService.Get<IAccelerometerProvider>());
+            Account.LoadUserModels();
+            Achievements = new AchievementModel();
+            License.Init();
         }
 
         public static AccountModel Account { get; set; }
