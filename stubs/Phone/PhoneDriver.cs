@@ -84,7 +84,7 @@ namespace Phone
 			});
 		}
 
-		static void RegisterDevices()
+		public static void RegisterDevices()
 		{
 			if (_devicesRegistered)
 				return;
