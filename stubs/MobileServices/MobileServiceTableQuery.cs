@@ -68,7 +68,7 @@ namespace Microsoft.WindowsAzure.MobileServices
 
         public Task<List<T>> ToListAsync()
         {
-            return Task.FromResult(_apply(TableStore.ReadAll<T>(TableName)).ToList());
+            return Task.FromResult(_apply(ServerRoutes.Read<T>(TableName, Parameters)).ToList());
         }
 
         public async Task<IEnumerable<T>> ToEnumerableAsync()

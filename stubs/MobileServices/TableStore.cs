@@ -51,7 +51,7 @@ namespace Microsoft.WindowsAzure.MobileServices
         internal static List<T> ReadAll<T>(string table)
         {
             lock (Gate)
-                return Read(table).Select(row => row.ToObject<T>(Serializer)).ToList();
+                return ServerLapSummaries.Computed(table, ServerPhotos.Computed(table, ServerLeaders.Computed(table, Read(table)))).Select(row => row.ToObject<T>(Serializer)).ToList();
         }
 
         internal static void Insert<T>(string table, T instance)

@@ -1,29 +1,29 @@
-// Stands in for the phone's camera and photo library (the app's ElbeRio.IPhotoProvider): the next picture taken
+// Stands in for the phone's camera and photo library (Plugin.Media's CrossMedia.Current): the next picture taken
 // or chosen is the file that the phone's user named (`photo PATH`); with none named the user cancels (null).
 using System.Threading.Tasks;
-using ElbeRio;
+using Plugin.Media.Abstractions;
 
 namespace Phone
 {
-	public class PhoneCamera : IPhotoProvider
+	public class PhoneCamera : IMedia
 	{
 		public string NextPhoto { get; set; }
 
-		public Task<string> TakePhotoAsync()
+		public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
 		{
 			return Task.FromResult(Next());
 		}
 
-		public Task<string> PickPhotoAsync()
+		public Task<MediaFile> PickPhotoAsync()
 		{
 			return Task.FromResult(Next());
 		}
 
-		string Next()
+		MediaFile Next()
 		{
 			var path = NextPhoto;
 			NextPhoto = null;
-			return path;
+			return path == null ? null : new MediaFile(path);
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace Phone
 		public PhoneGps Gps => (PhoneGps)DependencyService.Get<ILocationProvider>();
 		public PhoneStepCounter StepCounter => (PhoneStepCounter)DependencyService.Get<IStepProvider>();
 		public PhoneAccelerometer Accelerometer => (PhoneAccelerometer)DependencyService.Get<IAccelerometerProvider>();
-		public PhoneCamera Camera => (PhoneCamera)DependencyService.Get<IPhotoProvider>();
+		public PhoneCamera Camera => (PhoneCamera)Plugin.Media.CrossMedia.Current;
 		public PhoneSpeech Speech => (PhoneSpeech)DependencyService.Get<ISpeak>();
 
 		// Starts the app; returns what it printed and the first screen.
@@ -63,12 +63,28 @@ namespace Phone
 				switch (verb)
 				{
 					case "tap": return Tap(rest);
+					case "doubletap":
+						var twice = Best(CurrentScreen().DoubleTaps, t => t.Texts, rest);
+						if (twice == null)
+							return "? nothing to double-tap on screen matches '" + rest + "'";
+						twice.Act();
+						return null;
 					case "type": return Type(rest);
 					case "pick": return Pick(rest);
 					case "toggle": return Toggle(rest);
+					case "set": return Set(rest);
 					case "back": return Back();
 					case "menu": return Menu();
 					case "gps": return Gps3(rest);
+					case "accel":
+						var g = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToList();
+						if (g.Count != 3)
+							return "? accel X Y Z (in g)";
+						Accelerometer.Feed(g[0], g[1], g[2]);
+						return null;
+					case "network":
+						Plugin.Connectivity.CrossConnectivity.Current.IsConnected = rest == "on";
+						return null;
 					case "steps":
 						StepCounter.Walk(int.Parse(rest, CultureInfo.InvariantCulture));
 						return null;
@@ -79,7 +95,7 @@ namespace Phone
 						_loop.RunFor(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
 						return null;
 					default:
-						return "? unknown command: " + line + " (tap, type, pick, toggle, back, menu, gps, steps, photo, wait, quit)";
+						return "? unknown command: " + line + " (tap, doubletap, type, pick, toggle, set, back, menu, gps, accel, network, steps, photo, wait, quit)";
 				}
 			});
 		}
@@ -94,7 +110,7 @@ namespace Phone
 			DependencyService.Register<PhoneGps>();
 			DependencyService.Register<PhoneStepCounter>();
 			DependencyService.Register<PhoneAccelerometer>();
-			DependencyService.Register<PhoneCamera>();
+			Plugin.Media.CrossMedia.Current = new PhoneCamera();
 		}
 
 		// The backend stand-in listens on a free 127.0.0.1 port (one per process); the app finds it through
@@ -111,10 +127,12 @@ namespace Phone
 			StartRoutesApi(_apiPort);
 		}
 
-		// Call site of the routes REST API stand-in (an HttpListener in stubs/ serving CommonState.API_ROUTES +
-		// api/1.0/...): it is written later and will be started here on the port chosen above.
+		// The routes REST API stand-in (stubs/RoutesApi) on the port chosen above: it checks the app's key and knows
+		// the activities by the app's canonical names.
 		static void StartRoutesApi(int port)
 		{
+			Stubs.RoutesApi.Start(port, () => CommonState.API_ROUTES_KEY,
+				name => CommonState.Activity.Items.FirstOrDefault(a => a.canonicalName == name)?.activityTypeId);
 		}
 
 		// Runs an action on the main loop, lets the app settle, and returns what was printed, then the screen.
@@ -236,6 +254,24 @@ namespace Phone
 				((Switch)field).IsToggled = !((Switch)field).IsToggled;
 			else
 				((SwitchCell)field).On = !((SwitchCell)field).On;
+			return null;
+		}
+
+		// Sets a stepper's value, a date picker's date (yyyy-MM-dd) or a time picker's time (hh:mm), as the user's taps would.
+		string Set(string rest)
+		{
+			var screen = CurrentScreen();
+			Func<Element, bool> kind = f => f is Stepper || f is DatePicker || f is TimePicker;
+			var found = new[] { true, false }.SelectMany(exact => Splits(rest).Where(s => s.Value.Length > 0).Select(split =>
+				new { Field = Field(screen, split.Key, exact, kind), Value = split.Value })).FirstOrDefault(f => f.Field != null);
+			if (found == null)
+				return "? no stepper, date or time on screen matches '" + rest + "'";
+			if (found.Field is Stepper)
+				((Stepper)found.Field).Value = double.Parse(found.Value, CultureInfo.InvariantCulture);
+			else if (found.Field is DatePicker)
+				((DatePicker)found.Field).Date = DateTime.ParseExact(found.Value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+			else
+				((TimePicker)found.Field).Time = TimeSpan.ParseExact(found.Value, @"h\:mm", CultureInfo.InvariantCulture);
 			return null;
 		}
 

@@ -2,6 +2,7 @@
 // sees, with what can be tapped (Targets) and what can be typed in, picked or switched (Fields).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
@@ -15,6 +16,7 @@ namespace Phone
 		public readonly List<string> Lines = new List<string>();
 		public readonly List<Target> Targets = new List<Target>();
 		public readonly List<Element> Fields = new List<Element>();
+		public readonly List<Target> DoubleTaps = new List<Target>();
 
 		public Screen(Page top)
 		{
@@ -93,13 +95,27 @@ namespace Phone
 				case Label label:
 					if (string.IsNullOrWhiteSpace(label.Text))
 						break;
-					Lines.Add("[Label] " + Flat(label.Text));
+					Lines.Add("[Label] " + Flat(Glyphs(label.Text)));
 					if (tap != null)
-						Targets.Add(new Target(tap, label.Text));
+						Targets.Add(new Target(tap, label.Text, Glyphs(label.Text)));
+					break;
+				case Image image:
+					// Pictures of the data (a bound Source: avatars, flags, photos) and tappable icons; fixed decorations are left out.
+					if (image.Source == null || !image.IsBound(Image.SourceProperty) && recognizer == null)
+						break;
+					Lines.Add("[Image] " + Flat(image.Source.ToString()));
+					if (tap != null)
+						Targets.Add(new Target(tap, image.Source.ToString()));
+					foreach (var twice in image.GestureRecognizers.OfType<TapGestureRecognizer>().Where(r => r.NumberOfTapsRequired == 2))
+						DoubleTaps.Add(new Target(() => twice.SendTapped(image), image.Source.ToString()));
+					break;
+				case ActivityIndicator busy:
+					if (busy.IsRunning)
+						Lines.Add("[Busy]");
 					break;
 				case Button button:
-					Lines.Add("[Button] " + Flat(button.Text ?? button.Image?.File));
-					Targets.Add(new Target(button.SendClicked, button.Text ?? button.Image?.File));
+					Lines.Add("[Button] " + Flat(Glyphs(button.Text) ?? button.Image?.File));
+					Targets.Add(new Target(button.SendClicked, button.Text ?? button.Image?.File, Glyphs(button.Text)));
 					break;
 				case InputView input:
 					var hidden = input is Entry && ((Entry)input).IsPassword;
@@ -114,6 +130,40 @@ namespace Phone
 					var picked = picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "- (" + picker.Items.Count + " items)";
 					Lines.Add(Tag("Picker", picker.Title) + " " + Flat(picked));
 					Fields.Add(picker);
+					break;
+				case Stepper stepper:
+					Lines.Add(Tag("Stepper", RowName(stepper)) + " " + stepper.Value.ToString(CultureInfo.InvariantCulture));
+					Fields.Add(stepper);
+					break;
+				case DatePicker date:
+					Lines.Add(Tag("Date", RowName(date)) + " " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+					Fields.Add(date);
+					break;
+				case TimePicker time:
+					Lines.Add(Tag("Time", RowName(time)) + " " + time.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture));
+					Fields.Add(time);
+					break;
+				case Microcharts.Forms.ChartView chart:
+					// An empty chart still takes taps on its area.
+					var entries = (chart.Chart?.Entries ?? Enumerable.Empty<Microcharts.Entry>()).Select(e => ((e.Label == null ? "" : e.Label + " ") + (e.ValueLabel ?? e.Value.ToString("0.##", CultureInfo.InvariantCulture))).Trim());
+					var kind = chart.Chart == null ? "chart" : "chart " + chart.Chart.GetType().Name;
+					Lines.Add(("[" + char.ToUpper(kind[0]) + kind.Substring(1) + "] " + string.Join(" | ", entries)).TrimEnd());
+					if (tap != null)
+						Targets.Add(new Target(tap, kind));
+					break;
+				case ElbeRio.MapView map:
+					if (map.Tracking != null && map.Tracking.Count > 0)
+						Lines.Add("[Map] " + map.Tracking.Count + " points, " + LatLon(map.Tracking.First()) + " to " + LatLon(map.Tracking.Last()));
+					break;
+				case OxyPlot.Xamarin.Forms.PlotView plot:
+					if (plot.Model == null || plot.Model.Series.Count == 0)
+						break;
+					Lines.Add("[Plot] " + string.Join(" / ", plot.Model.Axes.Select(a => a.Title + " (" + a.Unit + ")")) + ": " + string.Join(", ", plot.Model.Series.Select(PlotPoints))
+						+ string.Concat(plot.Model.Annotations.OfType<OxyPlot.Annotations.LineAnnotation>().Select(a => "; line: " + Flat(a.Text))));
+					// A view laid over the plot (same parent) takes the taps on it.
+					var cover = plot.Parent?.LogicalChildren.OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+					if (cover != null)
+						Targets.Add(new Target(() => cover.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(cover), "chart"));
 					break;
 				case ListView list:
 					foreach (var cell in list.LogicalChildren.OfType<Cell>().ToList())
@@ -197,6 +247,7 @@ namespace Phone
 				case Switch toggle: yield return LabelNextTo(toggle); break;
 				case SwitchCell switchCell: yield return switchCell.Text; break;
 				case EntryCell entryCell: yield return entryCell.Label; break;
+				case Stepper _: case DatePicker _: case TimePicker _: yield return RowName((View)field); break;
 			}
 			yield return field.StyleId;
 		}
@@ -221,6 +272,31 @@ namespace Phone
 			var label = (i > 0 ? siblings[i - 1] as Label : null) ?? (i >= 0 && i + 1 < siblings.Count ? siblings[i + 1] as Label : null);
 			return label?.Text;
 		}
+
+		// A stepper's or date's name: the first worded label in its row (the layout holding it).
+		static string RowName(View view)
+		{
+			Func<Element, IEnumerable<Element>> all = null;
+			all = e => new[] { e }.Concat(e.LogicalChildren.SelectMany(all));
+			return view.Parent == null ? null : all(view.Parent).OfType<Label>().Select(l => l.Text)
+				.FirstOrDefault(t => t != null && t.Any(char.IsLetter));
+		}
+
+		static string LatLon(BelroVik.TrackingLocation l) => l.Latitude.ToString("0.#####", CultureInfo.InvariantCulture) + "," + l.Longitude.ToString("0.#####", CultureInfo.InvariantCulture);
+
+		// A plotted series: its points and the range of its values.
+		static string PlotPoints(OxyPlot.Series.Series series)
+		{
+			var field = (series as OxyPlot.Series.DataPointSeries)?.DataFieldY ?? (series as OxyPlot.Series.BarSeries)?.ValueField;
+			var items = ((series as OxyPlot.Series.ItemsSeries)?.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().ToList();
+			if (items == null || items.Count == 0 || field == null)
+				return "no points";
+			var values = items.Select(i => Convert.ToDouble(i.GetType().GetProperty(field).GetValue(i), CultureInfo.InvariantCulture)).ToList();
+			return items.Count + " points, " + values.Min().ToString("0.#", CultureInfo.InvariantCulture) + " to " + values.Max().ToString("0.#", CultureInfo.InvariantCulture);
+		}
+
+		// An icon font's glyphs (private use characters) written as the XAML writes them: &#xf00c;
+		static string Glyphs(string text) => text == null ? null : Regex.Replace(text, "[\uE000-\uF8FF]", m => "&#x" + ((int)m.Value[0]).ToString("x4") + ";");
 
 		static string Tag(string kind, string name) => string.IsNullOrWhiteSpace(name) ? "[" + kind + "]" : "[" + kind + " " + Flat(name) + "]";
 

@@ -52,6 +52,7 @@ namespace SensorKitSDK
 
     public class SensorTurnItem : SensorItem
     {
+        public double duration { get; set; }
         public double GForce { get; set; }
     }
 
@@ -64,6 +65,8 @@ namespace SensorKitSDK
 
     public class SensorSummaryItem : SensorItem
     {
+        public int turns { get; set; }
+        public int aircount { get; set; }
         public double airgmax { get; set; }
     }
 

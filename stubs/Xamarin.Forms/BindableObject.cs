@@ -122,6 +122,12 @@ namespace Xamarin.Forms
 			expression.Apply();
 		}
 
+		// Phone hook: true while the property takes its value from a binding (a picture of the data, not a decoration).
+		public bool IsBound(BindableProperty property)
+		{
+			return _bindings.ContainsKey(property);
+		}
+
 		internal void RemoveBinding(BindableProperty property)
 		{
 			BindingExpression binding;

@@ -176,7 +176,14 @@ namespace Xamarin.Forms
 
 	public class DatePicker : View
 	{
-		public DateTime Date { get; set; } = DateTime.Today;
+		DateTime _date = DateTime.Today;
+
+		// As in Xamarin.Forms, the picker keeps the day only.
+		public DateTime Date
+		{
+			get { return _date; }
+			set { _date = value.Date; }
+		}
 	}
 
 	public class TimePicker : View

@@ -19,6 +19,8 @@ namespace ElbeRio
 		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
+			// the friends, to mark them among the leaders
+			await CommonState.Account.Teams.RefreshAsync();
 
 			// one list of leaders for each activity group, best ranked first
 			var groups = new List<KeyedList<ActivityGrouping, LeaderboardActivity>>();

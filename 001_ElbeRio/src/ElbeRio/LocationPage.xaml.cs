@@ -21,6 +21,8 @@ namespace ElbeRio
 			this.BindingContext = _report;
 			startButton.BindingContext = CommonState.LocationData;
 			stopButton.BindingContext = CommonState.LocationData;
+			map.IsLiveUpdates = true;
+			map.SetTracking(CommonState.Account.LiveTracking.Items);
 			_isStartRequested = args != null && args.Length > 0;
 		}
 
@@ -56,6 +58,13 @@ namespace ElbeRio
 		async System.Threading.Tasks.Task StartTrackingAsync()
 		{
 			await ((App)Application.Current).CheckRequestPermission(Permission.Location);
+			// the countdown of the settings, on the start button
+			for (int i = (int)CommonState.Settings.Countdown; i > 0; i--)
+			{
+				startButton.Text = i.ToString();
+				await System.Threading.Tasks.Task.Delay(1000);
+			}
+			startButton.Text = ElbeRio.Properties.Resources.Start;
 			await CommonState.LocationData.SetTrackingStartedAsync(true);
 		}
 

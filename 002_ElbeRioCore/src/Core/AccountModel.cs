@@ -60,6 +60,7 @@ namespace BelroVik
             string userId = UserProfile.userId;
             LapSummary = new LapDailySummaryModel(userId);
             Routes = new RouteDataModel(userId);
+            Routes.LoadLocalAsync();
             Training = new TrainingModel(userId);
             LiveTracking = new TrackingLocationModel(userId);
             AllTracking = new TrackingLocationModel(userId);
@@ -142,6 +143,12 @@ namespace BelroVik
             get { return _newUsers; }
             set { SetValue(ref _newUsers, value, nameof(NewUsers)); }
         }
+
+        // The user as ProfileDetailsPage shows it (as a friend's Team shows).
+        public string name => UserProfile?.name;
+        public string userImage => UserProfile?.userImage;
+        public string countryFlag => UserProfile?.countryFlag;
+        public System.Collections.ObjectModel.ObservableCollection<Team> Friends => Teams?.Items;
 
         /// <summary>
         /// Connected to the backend with a registered profile.

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Microsoft.WindowsAzure.MobileServices;
+using Plugin.Connectivity;
 using Xamarin.Forms;
 
 namespace BelroVik
@@ -43,6 +44,8 @@ namespace BelroVik
         /// </summary>
         public static void Init()
         {
+            IsTrackingOn = false;
+            IsTrackingPaused = false;
             Settings = new SettingsModel();
             SetUnits();
             License = new Licensing();
@@ -50,11 +53,52 @@ namespace BelroVik
             SnowReportViewModel = new SnowReportModel();
             Account = new AccountModel();
             LocationData = new LocationModel(DependencyService.Get<ILocationProvider>());
+            Motion?.StopPolling();
             Motion = new MotionModel(DependencyService.Get<IStepProvider>());
+            Motion.GetTodayHistoryAsync();
+            Motion.StartPolling();
             AccelerometerData = new AccelerometerModel(DependencyService.Get<IAccelerometerProvider>());
             Account.LoadUserModels();
             Achievements = new AchievementModel();
             License.Init();
+            LoadUserDataAsync();
+
+            // speech and auto-post answer the app's events (set, not added: Init may run again)
+            var speech = new ElbeRio.SpeechHelper(DependencyService.Get<ElbeRio.ISpeak>());
+            SpeakActivityStart = speech.SpeakActivityStart;
+            SpeakActivity = (metrics, lap) => speech.SpeakActivity(metrics, lap);
+            SpeakIntervalStart = speech.SpeakIntervalStart;
+            PostActivity = (metrics, lap) => AutoPost(Helpers.ComposeSocialActivityMessage(metrics, LocationData.CurrentActivity));
+            PostRoute = route => AutoPost(Helpers.ComposeSocialRouteMessage(route));
+            MessageSent = null; // the App that starts next hooks it
+
+            if (Sync != null)
+                Sync.IsInitialized = false;
+            Sync = new SyncManager();
+            Sync.Init();
+        }
+
+        // Connects a registered user to the backend; the user's local laps: the day summaries and today's laps, which new laps are added to
+        static async void LoadUserDataAsync()
+        {
+            await Account.ConnectAsync();
+            await Account.LapSummary.Load();
+            await Account.LapSummary.LoadLocalLapDetailsAsync(DateTime.Now.Date);
+            IsDataLoaded = true;
+        }
+
+        // The read-only data folders shipped with the app, installed once the app is there to install them
+        static async void InstallDataFoldersAsync()
+        {
+            await StorageHelper.CheckInstallPreloadedFiles("plans_" + shortAppName.ToLower());
+            await StorageHelper.CheckInstallPreloadedFiles("intervals_" + shortAppName.ToLower());
+            await StorageHelper.CheckInstallPreloadedFiles("routes_showcase");
+        }
+
+        static void AutoPost(string message)
+        {
+            if (Settings.IsAutoPostOn && Account.IsTwitterRegistered)
+                Helpers.PostTwitterAsync(message, null);
         }
 
         public static AccountModel Account { get; set; }
@@ -66,9 +110,20 @@ namespace BelroVik
         public static AchievementModel Achievements { get; set; }
         public static AccelerometerModel AccelerometerData { get; set; }
         public static SnowReportModel SnowReportViewModel { get; set; }
-        public static IAppHelper AppHelper { get; set; }
+        public static SyncManager Sync { get; set; }
 
-        public static bool IsOnline { get; set; } = true;
+        static IAppHelper _appHelper;
+        public static IAppHelper AppHelper
+        {
+            get { return _appHelper; }
+            set { _appHelper = value; InstallDataFoldersAsync(); }
+        }
+
+        // The phone's network
+        public static bool IsOnline
+        {
+            get { return CrossConnectivity.Current.IsConnected; }
+        }
         public static bool IsTrackingOn { get; set; }
         public static bool IsTrackingPaused { get; set; }
         public static bool IsDataLoaded { get; set; }

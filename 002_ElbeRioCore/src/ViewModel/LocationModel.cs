@@ -142,6 +142,7 @@ namespace BelroVik
             LastPosition = last;
             if (IsTrackingStarted && !CommonState.IsTrackingPaused)
             {
+                last.activityTypeId = CurrentActivity.activityTypeId;
                 if (IsTrackingStarted && CurrentActivity!=null && CurrentActivity.calcMethod == 0)
                 {
                     CommonState.SnowReportViewModel.RefreshAsync(false);

@@ -186,7 +186,7 @@ namespace ElbeRio
 
         private void OnChartTapped(object sender, EventArgs e)
         {
-            UpdateViews();
+            UpdateViews(true);
         }
 
         private void OnSummaryChartTapped(object sender, EventArgs e)

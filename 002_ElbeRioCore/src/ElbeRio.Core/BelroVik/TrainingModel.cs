@@ -71,7 +71,7 @@ namespace BelroVik
             get { return _catalog; }
             set
             {
-                SetValue(ref _catalog, value, nameof(Catalog));
+                SetValue(ref _catalog, value, nameof(Catalog), nameof(Packages), nameof(NotMyPackages), nameof(PackagesByActivity));
             }
         }
 
@@ -656,6 +656,7 @@ namespace BelroVik
                     Intervals.Load();
 
                     MyIntervals = new IntervalModel(CommonState.dataFolder, "intervals_" + _userId.Substring("Winter:".Length));
+                    await MyIntervals.Load();
 
                     await CacheDataLoader.LoadAsync(
                         () => { return JsonCache.GetFromCache<List<TrainingPackage>>(plan_folder, catalogFile); }, 
@@ -666,6 +667,15 @@ namespace BelroVik
                                 Catalog = new ObservableCollection<TrainingPackage>(result);
 
                                 PlanIntervals = new IntervalModel(interval_folder, "intervals_plans");
+                            }
+                        });
+
+                    // the plans of the TrainingPackage table replace the shipped ones of the same product
+                    await CacheDataLoader.LoadAsync(LoadCatalogAsync, (result) =>
+                        {
+                            if (result != null && result.Count > 0)
+                            {
+                                Catalog = new ObservableCollection<TrainingPackage>(Catalog.Where(c => !result.Any(r => r.productId == c.productId)).Concat(result));
                             }
                         });
                 }
@@ -728,7 +738,7 @@ namespace BelroVik
             var data_folder = "plans_" + CommonState.shortAppName.ToLower();
             var file = "plan_" + productId;
 
-            var result = await JsonCache.GetFromCache<TrainingPackage[]>(data_folder, file);
+            var result = await JsonCache.GetFromCache<TrainingPackage[]>(data_folder, file) ?? (await LoadPlanActivitiesAsync(productId))?.ToArray();
             if (result != null && result.Count() > 0)
             {
                 foreach (var item in result)
@@ -744,6 +754,19 @@ namespace BelroVik
                     }
                 }
             }
+        }
+
+        private async Task<List<TrainingPackage>> LoadPlanActivitiesAsync(int productId)
+        {
+            try
+            {
+                return await CommonState._trainingPackageTable.Where(r => r.productId == productId && r.activityOrder > 0 && r.userId == null).LoadAllAsync(1000);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLine(ex);
+            }
+            return null;
         }
 
         private async Task<List<TrainingPackage>> LoadMyPlansAsync()
@@ -806,7 +829,7 @@ namespace BelroVik
         {
             try
             {
-                if (Items.Count > 0)
+                if (MyPlans.Count > 0)
                 {
                     var file = "trainingPlans_" + _userId.Substring("Winter:".Length);
                     await JsonCache.Set(TrainingModel.trainingFolder, file, MyPlans.ToArray());

@@ -359,6 +359,10 @@ namespace BelroVik
             }
         }
 
+        // A free or owned plan is used without a season pass (the footer's Start, the list's PRO mark).
+        [IgnoreDataMember]
+        public new bool IsValidLicense => isFree || isOwned || base.IsValidLicense;
+
         [IgnoreDataMember]
         public int DurationWeeks => (int)Math.Ceiling(duration / 7);
 

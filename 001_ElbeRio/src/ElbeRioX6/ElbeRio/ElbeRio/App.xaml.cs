@@ -69,7 +69,7 @@ namespace ElbeRio
 
         public void OnMessageSent(object subscriber, string message)
         {
-            MessagingCenter.Send(subscriber, message);
+            MessagingCenter.Send((dynamic)subscriber, message);
         }
 
         public async Task<PermissionStatus?> CheckRequestPermission(Permission permission)

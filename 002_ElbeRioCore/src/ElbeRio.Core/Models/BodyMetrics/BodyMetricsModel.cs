@@ -197,7 +197,7 @@ public void UpdateHeight(double newHeight)
 
                 await SaveAsync();
 
-                NotifyPropertyChanged("Items", "ItemsDescending", "Today", "Progress");
+                NotifyPropertyChanged("Items", "ItemsDescending", "Today", "Progress", "WeightGoalToGo", "WeightGoalToGoConverted");
 
                 await CheckUpdateAccountNeededAsync();
 
@@ -339,6 +339,7 @@ public void UpdateHeight(double newHeight)
                     }
 
                     Items.Remove(metrics);
+                    NotifyPropertyChanged("Items", "ItemsDescending");
                 }
 
                 await JsonCache.Set(_folder, _file, Items.ToArray());

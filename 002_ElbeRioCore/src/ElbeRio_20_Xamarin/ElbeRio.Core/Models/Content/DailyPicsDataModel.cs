@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using PCLStorage;
 
@@ -17,6 +16,7 @@ namespace BelroVik
     {
         public static string picsFolder = "daypics";
         private static string _missingFile = "missing";
+        private const int PageSize = 10;
 
         private IMobileServiceTable<DailyPics> _dailyPicsTable;
         private IMobileServiceTable<DailyPicTags> _dailyPicTagsTable;
@@ -43,7 +43,7 @@ namespace BelroVik
                 var end = start.AddDays(1);
                 return await _dailyPicsTable
                     .Where(p => p.userId == userId && p.activityTime >= start && p.activityTime < end)
-                    .OrderByDescending(p => p.createdAt).ToCollectionAsync();
+                    .OrderByDescending(p => p.createdAt).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -53,7 +53,7 @@ namespace BelroVik
         {
             try
             {
-                return await _dailyPicsTable.Where(p => p.userId == userId).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+                return await _dailyPicsTable.Where(p => p.userId == userId).OrderByDescending(p => p.createdAt).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -63,7 +63,7 @@ namespace BelroVik
         {
             try
             {
-                return await _dailyPicsTable.Where(p => p.resortId == resortId).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+                return await _dailyPicsTable.Where(p => p.resortId == resortId).OrderByDescending(p => p.createdAt).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -81,7 +81,7 @@ namespace BelroVik
                 {
                     userIds.AddRange(CommonState.Account.Teams.Items.Select(t => t.userId));
                 }
-                return await _dailyPicsTable.Where(p => userIds.Contains(p.userId)).OrderByDescending(p => p.createdAt).ToCollectionAsync();
+                return await _dailyPicsTable.Where(p => userIds.Contains(p.userId)).OrderByDescending(p => p.createdAt).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -95,7 +95,7 @@ namespace BelroVik
         {
             try
             {
-                return await _dailyPicTagsTable.Where(t => t.hashTag == hashTag).OrderByDescending(t => t.createdAt).ToCollectionAsync();
+                return await _dailyPicTagsTable.Where(t => t.hashTag == hashTag).OrderByDescending(t => t.createdAt).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -108,7 +108,7 @@ namespace BelroVik
         {
             try
             {
-                return await _dailyPicTagSummaryTable.OrderByDescending(t => t.tagCount).ToCollectionAsync();
+                return await _dailyPicTagSummaryTable.OrderByDescending(t => t.tagCount).ToCollectionAsync(PageSize);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
@@ -128,47 +128,6 @@ namespace BelroVik
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
             return null;
-        }
-
-        public static IEnumerable<string> GetHashTags(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-                return Enumerable.Empty<string>();
-            return Regex.Matches(text, @"#\w+").Cast<Match>().Select(m => m.Value.ToLower()).Distinct();
-        }
-
-        private async Task InsertTagsAsync(DailyPics pic)
-        {
-            foreach (var hashTag in GetHashTags(pic.description))
-            {
-                await _dailyPicTagsTable.InsertAsync(new DailyPicTags
-                {
-                    picId = pic.id,
-                    hashTag = hashTag,
-                    userId = pic.userId,
-                    activityTime = pic.activityTime,
-                    resortId = pic.resortId,
-                    fileName = pic.fileName,
-                    fileUrl = pic.fileUrl,
-                    latitude = pic.latitude,
-                    longitude = pic.longitude,
-                    description = pic.description,
-                    appId = pic.appId,
-                    name = pic.name,
-                    avatar = pic.avatar
-                });
-
-                var summary = (await _dailyPicTagSummaryTable.Where(t => t.hashTag == hashTag).Take(1).ToListAsync()).FirstOrDefault();
-                if (summary == null)
-                {
-                    await _dailyPicTagSummaryTable.InsertAsync(new DailyPicTagSummary { hashTag = hashTag, tagCount = 1 });
-                }
-                else
-                {
-                    summary.tagCount++;
-                    await _dailyPicTagSummaryTable.UpdateAsync(summary);
-                }
-            }
         }
 
         #endregion
@@ -202,7 +161,6 @@ namespace BelroVik
                     comment = comment
                 };
                 await _dailyPicCommentsTable.InsertAsync(item);
-                await UpdateCountsAsync(item.picId);
                 return item;
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
@@ -219,32 +177,8 @@ namespace BelroVik
             try
             {
                 await _dailyPicCommentsTable.DeleteAsync(comment);
-                await UpdateCountsAsync(comment.picId);
             }
             catch (Exception ex) { Logger.WriteLine(ex); }
-        }
-
-        /// <summary>
-        /// Stores the like and comment counts of the pic (a DailyPics or DailyPicTags row) from its comments.
-        /// </summary>
-        private async Task UpdateCountsAsync(string picId)
-        {
-            var comments = await _dailyPicCommentsTable.Where(c => c.picId == picId).LoadAllAsync(1000);
-            var likeCount = comments.Count(c => c.comment == null);
-            var commentCount = comments.Count - likeCount;
-
-            foreach (var pic in await _dailyPicsTable.Where(p => p.id == picId).ToListAsync())
-            {
-                pic.likeCount = likeCount;
-                pic.commentCount = commentCount;
-                await _dailyPicsTable.UpdateAsync(pic);
-            }
-            foreach (var tag in await _dailyPicTagsTable.Where(p => p.id == picId).ToListAsync())
-            {
-                tag.likeCount = likeCount;
-                tag.commentCount = commentCount;
-                await _dailyPicTagsTable.UpdateAsync(tag);
-            }
         }
 
         #endregion
@@ -276,7 +210,7 @@ namespace BelroVik
         }
 
         /// <summary>
-        /// Adds the pic to the DailyPics table with its hash tags and uploads the picture to the file url the service gave.
+        /// Adds the pic to the DailyPics table (the service makes its hash tags) and uploads the picture to the file url the service gave.
         /// </summary>
         public async Task UploadAsync(DailyPics pic)
         {
@@ -288,7 +222,6 @@ namespace BelroVik
                 if (pic.id == null)
                 {
                     await _dailyPicsTable.InsertAsync(pic);
-                    await InsertTagsAsync(pic);
                 }
 
                 if (!string.IsNullOrEmpty(pic.fileUrl))

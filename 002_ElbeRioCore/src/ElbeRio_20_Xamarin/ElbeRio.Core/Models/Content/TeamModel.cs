@@ -48,7 +48,7 @@ namespace BelroVik
         }
 
         /// <summary>
-        /// Loads the cached team, then the server's when the cache has expired.
+        /// Loads the cached team, then the server's (requests and confirmations come from other users).
         /// </summary>
         public async Task RefreshAsync()
         {
@@ -56,7 +56,7 @@ namespace BelroVik
                 return;
 
             await CacheDataLoader.LoadCacheThenRefreshAsync(() => JsonCache.GetFromCache<List<Team>>(Team.teamFolder, TeamFile),
-                                                    () => JsonCache.GetAsync<List<Team>>(Team.teamFolder, TeamFile, () => LoadTeamAsync(), DateTime.Now.AddHours(1)),
+                                                    () => JsonCache.GetAsync<List<Team>>(Team.teamFolder, TeamFile, () => LoadTeamAsync(), DateTime.Now.AddHours(1), forceRefresh: true),
                                                     (result) => Update(result)
                                                     );
         }

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using BelroVik;
+using Plugin.InAppBilling;
+using Xunit;
+
+namespace ElbeRio.Tests
+{
+	public class PlansTests : AppTest
+	{
+		static readonly string[] OpenPlans = { "tap Log in later", "tap Cancel", "menu", "tap PLANS" };
+
+		// Two plans of the app in the backend's TrainingPackage table, each with three scheduled activities: a free run, a PRO ride.
+		void WritePlans()
+		{
+			Directory.CreateDirectory(Path.Combine(Home, "server"));
+			File.WriteAllText(Path.Combine(Home, "server", "TrainingPackage.json"), @"[
+ {""id"":201,""productId"":201,""activityOrder"":0,""activityName"":""10K runner"",""level"":""Intermediate"",""activityTypeId"":1000,""duration"":7,""isFree"":true,""tags"":""com.daltedor.elberio""},
+ {""id"":202,""productId"":201,""activityOrder"":1,""activityName"":""Easy 5K"",""activityTypeId"":1000,""duration"":2,""goalDist"":5000},
+ {""id"":203,""productId"":201,""activityOrder"":2,""activityName"":""Tempo 7K"",""activityTypeId"":1000,""duration"":2,""goalDist"":7000},
+ {""id"":204,""productId"":201,""activityOrder"":3,""activityName"":""Race 10K"",""activityTypeId"":1000,""duration"":1,""goalDist"":10000},
+ {""id"":211,""productId"":211,""activityOrder"":0,""activityName"":""Bike century"",""level"":""Advanced"",""activityTypeId"":1001,""duration"":14,""isFree"":false,""tags"":""com.daltedor.elberio""},
+ {""id"":212,""productId"":211,""activityOrder"":1,""activityName"":""Ride 40K"",""activityTypeId"":1001,""duration"":3,""goalDist"":40000},
+ {""id"":213,""productId"":211,""activityOrder"":2,""activityName"":""Ride 70K"",""activityTypeId"":1001,""duration"":4,""goalDist"":70000},
+ {""id"":214,""productId"":211,""activityOrder"":3,""activityName"":""Ride 100K"",""activityTypeId"":1001,""duration"":7,""goalDist"":100000}]");
+		}
+
+		static string Day(int days) => DateTime.Now.Date.AddDays(days).ToString("MMM | dd ");
+
+		[Fact]
+		public void FreePlanLandsInMyPlansWithItsSchedule()
+		{
+			WritePlans();
+			Run(OpenPlans);
+			Run("tap 10K runner", "tap Schedule");
+			Assert.Contains(Day(0) + "| Running | 5.0", Screen);
+			Assert.Contains(Day(2) + "| Running | 7.0", Screen);
+			Assert.Contains(Day(4) + "| Running | 10.0", Screen);
+			Assert.Contains("- row: 10K runner | 0 %", Run("back"));
+
+			Start(Home);
+			Run(OpenPlans);
+			Assert.Contains("- row: 10K runner | 0 %", Screen);
+			Assert.Contains(Day(2) + "| Running | 7.0", Run("tap 10K runner", "tap Schedule"));
+			Assert.Contains("== " + DateTime.Now.Date.ToString("dd MMM yyyy"), Run("tap 5.0"));
+		}
+
+		[Fact]
+		public void CatalogJoinsTheShippedPlansAndTheTableByActivity()
+		{
+			WritePlans();
+			string plans = Run(OpenPlans).Replace("\r", "");
+			Assert.Contains("-- Running\n- row: [Image] activity_light_e07e.png | First 5K", plans);
+			Assert.Contains("| 10K runner | 1 | Wk | | | Intermediate | [Image] play.png | 0 %", plans);
+			Assert.Contains("-- Cycling\n- row: [Image] activity_light_e06b.png | Bike century | 2 | Wk | | | Advanced | PRO", plans);
+			Assert.Equal(3, CommonState.Account.Training.Catalog.Count);
+		}
+
+		[Fact]
+		public void ProPlanIsAPreviewAndStartNeedsASeasonPass()
+		{
+			WritePlans();
+			Run(OpenPlans);
+			string pro = Run("tap Bike century");
+			Assert.Contains("[Label] Plan preview", pro);
+			Assert.DoesNotContain("[Button] Start", pro);
+			Assert.Contains("== Store", Run("tap Schedule", "tap 40.0"));
+			Assert.Contains("== Store", Run("back", "tap Buy unlimited"));
+			Assert.Empty(CommonState.Account.Training.MyPlans);
+
+			Assert.Contains("== Store", Run("back", "back", "tap 10K runner", "tap Start"));
+			Assert.Null(CommonState.Account.Training.CurrentPlan);
+
+			CrossInAppBilling.SetPurchaseForTest(Licensing.ElbeRio1Year, DateTime.UtcNow.AddDays(-1));
+			Run("back", "tap Start", "wait 1", "back");
+			Assert.True(CommonState.License.IsActiveSeasonPass);
+			Assert.Contains("== GPS tracker", Run("tap Start"));
+			Assert.Equal(201, CommonState.Account.Training.CurrentPlan.productId);
+			Assert.Contains("[Label] 10K runner", Screen);
+		}
+	}
+}
