@@ -129,17 +129,6 @@ namespace Xamarin.Forms
 			else
 				context.Post(_ => action(), null);
 		}
-
-		// Calls back on the main loop every interval for as long as the callback returns true.
-		public static void StartTimer(TimeSpan interval, Func<bool> callback)
-		{
-			BeginInvokeOnMainThread(async () =>
-			{
-				do
-					await Task.Delay(interval);
-				while (callback());
-			});
-		}
 	}
 
 	public class Command : ICommand
