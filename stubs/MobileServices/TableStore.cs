@@ -61,6 +61,7 @@ namespace Microsoft.WindowsAzure.MobileServices
             lock (Gate)
             {
                 var rows = Read(table);
+                ServerLaps.RefuseRepeat(table, rows, ToRow(instance));
                 var id = idMember == null ? null : Get(idMember, instance);
                 if (IsEmpty(id))
                 {

@@ -48,7 +48,10 @@ namespace ElbeRio.Tests
 			Assert.Equal(new[] { "Ann Alp", "Bob Berg" }, Leaders(screen, "CYCLING"));
 			Assert.Contains("2 | [Image] avatar_m.png | Ann Alp | 5.0 | 80.0", screen);
 			Assert.Contains("[Alert] Friends: Invite Bob Berg", Run("tap Bob Berg"));
-			Assert.Contains("== Ann Alp", Run("tap Cancel", "tap Ann Alp"));
+			string own = Run("tap Cancel", "tap Ann Alp");
+			Assert.Contains("== Ann Alp", own);
+			Assert.Contains("| DAYS | 3", own);
+			Assert.Contains("| DISTANCE | 25.00 | km", own);
 		}
 
 		[Fact]

@@ -34,6 +34,39 @@ namespace ElbeRio.Tests
 			Assert.Contains("\"distance\": 10000.0", File.ReadAllText(Path.Combine(Home, "server", "Lap.json")));
 		}
 
+		// A new phone on the same backend: after the login Season lists the days as the first phone does.
+		[Fact]
+		public void SeasonOnANewPhoneComesFromTheBackend()
+		{
+			Run(SignUp);
+			Run("menu", "tap SEASON");
+			EnterWorkout(1, "9:00", "1:00:00", 10, 500);
+			string first = EnterWorkout(3, "10:00", "0:30:00", 4.5, 100);
+			string phone = Path.Combine(Home, "phone2");
+			Directory.CreateDirectory(phone);
+			Directory.CreateSymbolicLink(Path.Combine(phone, "server"), Path.Combine(Home, "server"));
+			Start(phone);
+			Run("tap Log in", "type E-mail sue@ex.com", "type Password secret1", "tap Log in");
+			string second = Run("menu", "tap SEASON");
+			Assert.Equal(Row(first, 1), Row(second, 1));
+			Assert.Equal(Row(first, 3), Row(second, 3));
+		}
+
+		// Opening a day after a restart sends its laps again: the backend keeps each lap once and the totals stay.
+		[Fact]
+		public void LapsAreStoredOnce()
+		{
+			Run(SignUp);
+			Run("menu", "tap SEASON");
+			EnterWorkout(1, "9:00", "1:00:00", 10, 500);
+			string before = Row(EnterWorkout(1, "14:00", "0:30:00", 4.5, 100), 1);
+			Start(Home);
+			Run("menu", "tap SEASON", "tap " + DateTime.Today.AddDays(-1).ToString("MMM d", CultureInfo.InvariantCulture), "back");
+			Assert.Equal(2, File.ReadAllText(Path.Combine(Home, "server", "Lap.json")).Split("\"activityTime\"").Length - 1);
+			Start(Home);
+			Assert.Equal(before, Row(Run("menu", "tap SEASON"), 1));
+		}
+
 		// Two days entered by hand: the backend sums each day's laps; Week / Month / Last 30; imperial units; day details.
 		[Fact]
 		public void DaysTotalsViewsUnitsAndDetails()

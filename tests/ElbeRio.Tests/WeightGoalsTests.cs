@@ -19,11 +19,24 @@ namespace ElbeRio.Tests
 		public void SavedWeightIsListed()
 		{
 			Run(SignUp);
-			Start(Home);
 			Run("menu", "tap WEIGHT", "tap 70", "type weightEntry 72.5");
 			Assert.Contains("| WEIGHT | 72.5 | kg", Run("tap &#xf00c;"));
 			Assert.Contains("- row: " + Day(0) + " | 72.5 | kg", Run("tap Charts"));
 			Assert.Contains("\"weight\": 72.5", Table("BodyMetrics"));
+		}
+
+		// A weigh-in saved offline reaches the backend at the first sync after the next start, and is kept with its id.
+		[Fact]
+		public void AWeighInSavedOfflineIsSyncedAfterARestart()
+		{
+			Run(SignUp);
+			Run("network off", "menu", "tap WEIGHT", "tap 70", "type weightEntry 71.5", "tap &#xf00c;", "network on");
+			Start(Home);
+			string table = Path.Combine(Home, "server", "BodyMetrics.json");
+			for (int i = 0; i < 12 && !File.Exists(table); i++)
+				Run("wait 5");
+			Assert.Contains("\"weight\": 71.5", Table("BodyMetrics"));
+			Assert.DoesNotContain("\"id\":null", File.ReadAllText(Directory.GetFiles(Path.Combine(Home, "local", "body"))[0]));
 		}
 
 		[Fact]

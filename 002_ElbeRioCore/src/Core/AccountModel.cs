@@ -29,6 +29,7 @@ namespace BelroVik
         private SensorsModel _sensors;
         private TeamModel _teams;
         private ReportingModel _stepReport;
+        private ReportingModel _report;
         private IEnumerable _newUsers;
         private bool _isOnline;
 
@@ -65,9 +66,11 @@ namespace BelroVik
             LiveTracking = new TrackingLocationModel(userId);
             AllTracking = new TrackingLocationModel(userId);
             Body = new BodyMetricsModel(userId);
+            Body.LoadLocalAsync();
             Pics = new DailyPicsDataModel();
             Teams = new TeamModel();
             Sensors = new SensorsModel();
+            Sensors.LoadLocalAsync();
             StepReport = new ReportingModel();
             StepReport.InitSteps();
         }
@@ -138,6 +141,13 @@ namespace BelroVik
             set { SetValue(ref _stepReport, value, nameof(StepReport)); }
         }
 
+        // The user's own figures on ProfileDetailsPage
+        public ReportingModel Report
+        {
+            get { return _report; }
+            set { SetValue(ref _report, value, nameof(Report)); }
+        }
+
         public IEnumerable NewUsers
         {
             get { return _newUsers; }
@@ -200,6 +210,19 @@ namespace BelroVik
         {
             CommonState.Settings.UserProfile = UserProfile;
             NotifyPropertyChanged(nameof(UserProfile), nameof(IsRegisteredAndAddedToDatabase), nameof(IsRegistrationComplete), nameof(IsFacebookRegistered), nameof(IsTwitterRegistered));
+            Body?.UpdateWeight(UserProfile.weight);
+        }
+
+        /// <summary>
+        /// The user's report, from the user's own summary as a friend's Team gives it.
+        /// </summary>
+        public async Task LoadReportAsync()
+        {
+            var me = new Team { userId = UserProfile.userId };
+            await me.LoadAsync();
+            var report = new ReportingModel();
+            report.InitTeam(me);
+            Report = report;
         }
 
         public async Task ConnectAsync()
@@ -234,6 +257,7 @@ namespace BelroVik
                 IsOnline = true;
                 OnAccountLoaded();
                 LoadUserModels();
+                await CommonState.LoadUserDataAsync();
                 return null;
             }
             catch (Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -78,13 +79,20 @@ namespace BelroVik
             Sync.Init();
         }
 
-        // Connects a registered user to the backend; the user's local laps: the day summaries and today's laps, which new laps are added to
-        static async void LoadUserDataAsync()
+        // Connects a registered user to the backend; the user's local laps: the day summaries and today's laps, which new laps are added to;
+        // online, today's laps go up and the days come from the backend; then the user's own figures
+        internal static async Task LoadUserDataAsync()
         {
             await Account.ConnectAsync();
             await Account.LapSummary.Load();
             await Account.LapSummary.LoadLocalLapDetailsAsync(DateTime.Now.Date);
+            if (Account.IsOnline)
+            {
+                await Account.LapSummary.UploadAllLapsToCloudAsync();
+                await Account.LapSummary.LoadCloud();
+            }
             IsDataLoaded = true;
+            await Account.LoadReportAsync();
         }
 
         // The read-only data folders shipped with the app, installed once the app is there to install them

@@ -405,6 +405,7 @@ public void UpdateHeight(double newHeight)
                             if (setId.id == null)
                             {
                                 await InsertAsync(setId);
+                                dirty = true;
                             }
                         }
                         catch (Exception ex)
