@@ -14,14 +14,15 @@ namespace ElbeRio.Tests
 			"type height 182", "type password secret1", "type confirmPassword secret1", "pick Country Germany", "tap DONE" };
 		static readonly string[] Guest = { "tap Log in later", "tap Cancel" };
 
-		// Tracks from where the phone is a fix every 0.002° north (about 222 m), one second apart, then stops.
-		string Track(int fixes, bool start = true)
+		// Tracks from where the phone is a fix every step° north (0.002°: about 222 m), one second apart, then stops; all it printed.
+		string Track(int fixes, bool start = true, double step = 0.002)
 		{
 			if (start)
 				Run("gps 50.0 14.0 200", "tap Start");
+			string printed = "";
 			for (int i = 1; i <= fixes; i++)
-				Run("gps " + (50.0 + i * 0.002).ToString("F3", CultureInfo.InvariantCulture) + " 14.0 200", "wait 1");
-			return Run("tap Stop");
+				printed += Run("gps " + (50.0 + i * step).ToString("F3", CultureInfo.InvariantCulture) + " 14.0 200") + Run("wait 1");
+			return printed + Run("tap Stop");
 		}
 
 		// A season pass bought in the store (the test's purchase); the settings page reads the store.
@@ -104,8 +105,8 @@ namespace ElbeRio.Tests
 		{
 			Run(Guest);
 			Run("menu", "tap SETTINGS", "toggle Auto post updates", "toggle Twitter", "tap Log in");
-			Run("menu", "tap GOALS", "tap Skiing", "tap Run", "set Distance 0.5", "menu", "tap GPS TRACKER");
-			Assert.Contains("TWEET: #ElbeRio #Running", Track(4));
+			Run("menu", "tap GPS TRACKER", "tap Skiing", "tap Run");
+			Assert.Contains("TWEET: #ElbeRio #Running", Track(16, step: 0.005));
 		}
 
 		[Fact]
@@ -113,9 +114,9 @@ namespace ElbeRio.Tests
 		{
 			Run(Guest);
 			Run("menu", "tap SETTINGS", "toggle Auto post updates", "back");
-			Run("menu", "tap GOALS", "tap Skiing", "tap Run", "set Distance 0.5", "menu", "tap GPS TRACKER");
-			Assert.DoesNotContain("TWEET", Track(4));
-			Assert.True(CommonState.Account.LapSummary.LapDetails.Single().IsTodayDistanceGoalAchieved);
+			Run("menu", "tap GPS TRACKER", "tap Skiing", "tap Run");
+			Assert.DoesNotContain("TWEET", Track(16, step: 0.005));
+			Assert.Contains(CommonState.Account.LapSummary.LapDetails, l => l.IsTodayDistanceGoalAchieved);
 		}
 	}
 }

@@ -11,19 +11,13 @@ namespace ElbeRio.Tests
 	{
 		static readonly string[] OpenPlans = { "tap Log in later", "tap Cancel", "menu", "tap PLANS" };
 
-		// Two plans of the app in the backend's TrainingPackage table, each with three scheduled activities: a free run, a PRO ride.
+		// Two plans of the app in the backend's TrainingPackage table (the catalog rows; a plan's activities ship as plan_<productId>.json): a free run, a PRO ride.
 		void WritePlans()
 		{
 			Directory.CreateDirectory(Path.Combine(Home, "server"));
 			File.WriteAllText(Path.Combine(Home, "server", "TrainingPackage.json"), @"[
  {""id"":201,""productId"":201,""activityOrder"":0,""activityName"":""10K runner"",""level"":""Intermediate"",""activityTypeId"":1000,""duration"":7,""isFree"":true,""tags"":""com.daltedor.elberio""},
- {""id"":202,""productId"":201,""activityOrder"":1,""activityName"":""Easy 5K"",""activityTypeId"":1000,""duration"":2,""goalDist"":5000},
- {""id"":203,""productId"":201,""activityOrder"":2,""activityName"":""Tempo 7K"",""activityTypeId"":1000,""duration"":2,""goalDist"":7000},
- {""id"":204,""productId"":201,""activityOrder"":3,""activityName"":""Race 10K"",""activityTypeId"":1000,""duration"":1,""goalDist"":10000},
- {""id"":211,""productId"":211,""activityOrder"":0,""activityName"":""Bike century"",""level"":""Advanced"",""activityTypeId"":1001,""duration"":14,""isFree"":false,""tags"":""com.daltedor.elberio""},
- {""id"":212,""productId"":211,""activityOrder"":1,""activityName"":""Ride 40K"",""activityTypeId"":1001,""duration"":3,""goalDist"":40000},
- {""id"":213,""productId"":211,""activityOrder"":2,""activityName"":""Ride 70K"",""activityTypeId"":1001,""duration"":4,""goalDist"":70000},
- {""id"":214,""productId"":211,""activityOrder"":3,""activityName"":""Ride 100K"",""activityTypeId"":1001,""duration"":7,""goalDist"":100000}]");
+ {""id"":211,""productId"":211,""activityOrder"":0,""activityName"":""Bike century"",""level"":""Advanced"",""activityTypeId"":1001,""duration"":14,""isFree"":false,""tags"":""com.daltedor.elberio""}]");
 		}
 
 		static string Day(int days) => DateTime.Now.Date.AddDays(days).ToString("MMM | dd ");
@@ -33,17 +27,16 @@ namespace ElbeRio.Tests
 		{
 			WritePlans();
 			Run(OpenPlans);
-			Run("tap 10K runner", "tap Schedule");
-			Assert.Contains(Day(0) + "| Running | 5.0", Screen);
-			Assert.Contains(Day(2) + "| Running | 7.0", Screen);
-			Assert.Contains(Day(4) + "| Running | 10.0", Screen);
-			Assert.Contains("- row: 10K runner | 0 %", Run("back"));
+			Run("tap First 5K", "tap Schedule");
+			Assert.Contains(Day(0) + "| Running | 3.0", Screen);
+			Assert.Contains(Day(2) + "| Running | 5.0", Screen);
+			Run("back", "tap 10K runner");
 
 			Start(Home);
 			Run(OpenPlans);
-			Assert.Contains("- row: 10K runner | 0 %", Screen);
-			Assert.Contains(Day(2) + "| Running | 7.0", Run("tap 10K runner", "tap Schedule"));
-			Assert.Contains("== " + DateTime.Now.Date.ToString("dd MMM yyyy"), Run("tap 5.0"));
+			Assert.Equal(new[] { 100, 201 }, CommonState.Account.Training.MyPlans.Select(p => p.productId).OrderBy(p => p));
+			Assert.Contains(Day(2) + "| Running | 5.0", Run("tap First 5K", "tap Schedule"));
+			Assert.Contains("== " + DateTime.Now.Date.ToString("dd MMM yyyy"), Run("tap 3.0"));
 		}
 
 		[Fact]
@@ -65,19 +58,18 @@ namespace ElbeRio.Tests
 			string pro = Run("tap Bike century");
 			Assert.Contains("[Label] Plan preview", pro);
 			Assert.DoesNotContain("[Button] Start", pro);
-			Assert.Contains("== Store", Run("tap Schedule", "tap 40.0"));
-			Assert.Contains("== Store", Run("back", "tap Buy unlimited"));
+			Assert.Contains("== Store", Run("tap Buy unlimited"));
 			Assert.Empty(CommonState.Account.Training.MyPlans);
 
-			Assert.Contains("== Store", Run("back", "back", "tap 10K runner", "tap Start"));
+			Assert.Contains("== Store", Run("back", "back", "tap First 5K", "tap Start"));
 			Assert.Null(CommonState.Account.Training.CurrentPlan);
 
 			CrossInAppBilling.SetPurchaseForTest(Licensing.ElbeRio1Year, DateTime.UtcNow.AddDays(-1));
 			Run("back", "tap Start", "wait 1", "back");
 			Assert.True(CommonState.License.IsActiveSeasonPass);
 			Assert.Contains("== GPS tracker", Run("tap Start"));
-			Assert.Equal(201, CommonState.Account.Training.CurrentPlan.productId);
-			Assert.Contains("[Label] 10K runner", Screen);
+			Assert.Equal(100, CommonState.Account.Training.CurrentPlan.productId);
+			Assert.Contains("[Label] First 5K", Screen);
 		}
 	}
 }

@@ -37,7 +37,6 @@ namespace ElbeRio.Tests
 			Assert.Contains("| TURNS(AVG, G) | 2.1", sensor);
 			Assert.Contains("| JUMPS | 1", sensor);
 			Assert.Matches(@"\| 95 \|.*\| 4 \| Turns \| Jumps  \(Delete\)", Run("tap History"));
-			Assert.Matches(@"- row: 09:01:00 \|.*\| 2\.4G", Run("tap chart"));
 		}
 
 		[Fact]
@@ -63,9 +62,9 @@ namespace ElbeRio.Tests
 			Assert.Contains("| TURNS | 4", sensor);
 			Assert.Contains("| TURNS(MAX, G) | 3.0", sensor);
 
-			Run("back", "menu", "tap Sensors", "tap Left ski", "tap History", "tap chart", "tap Delete");
-			Assert.DoesNotContain("09:00:00", Run("tap OK"));
-			Assert.Contains("| TURNS | 3", Run("tap Sensor"));
+			Run("back", "menu", "tap Sensors", "tap Left ski", "tap History", "tap Delete");
+			Assert.DoesNotContain("| 95 |", Run("tap OK"));
+			Assert.Contains("| JUMPS(MAX, G) | 3.1", Run("tap Sensor"));
 		}
 
 		[Fact]

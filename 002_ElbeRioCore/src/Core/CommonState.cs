@@ -100,7 +100,6 @@ namespace BelroVik
         {
             await StorageHelper.CheckInstallPreloadedFiles("plans_" + shortAppName.ToLower());
             await StorageHelper.CheckInstallPreloadedFiles("intervals_" + shortAppName.ToLower());
-            await StorageHelper.CheckInstallPreloadedFiles("routes_showcase");
         }
 
         static void AutoPost(string message)

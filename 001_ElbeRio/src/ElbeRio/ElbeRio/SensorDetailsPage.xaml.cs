@@ -186,7 +186,7 @@ namespace ElbeRio
 
         private void OnChartTapped(object sender, EventArgs e)
         {
-            UpdateViews(true);
+            UpdateViews();
         }
 
         private void OnSummaryChartTapped(object sender, EventArgs e)

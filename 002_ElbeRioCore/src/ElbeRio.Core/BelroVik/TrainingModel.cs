@@ -738,7 +738,7 @@ namespace BelroVik
             var data_folder = "plans_" + CommonState.shortAppName.ToLower();
             var file = "plan_" + productId;
 
-            var result = await JsonCache.GetFromCache<TrainingPackage[]>(data_folder, file) ?? (await LoadPlanActivitiesAsync(productId))?.ToArray();
+            var result = await JsonCache.GetFromCache<TrainingPackage[]>(data_folder, file);
             if (result != null && result.Count() > 0)
             {
                 foreach (var item in result)
@@ -754,19 +754,6 @@ namespace BelroVik
                     }
                 }
             }
-        }
-
-        private async Task<List<TrainingPackage>> LoadPlanActivitiesAsync(int productId)
-        {
-            try
-            {
-                return await CommonState._trainingPackageTable.Where(r => r.productId == productId && r.activityOrder > 0 && r.userId == null).LoadAllAsync(1000);
-            }
-            catch (Exception ex)
-            {
-                Logger.WriteLine(ex);
-            }
-            return null;
         }
 
         private async Task<List<TrainingPackage>> LoadMyPlansAsync()
@@ -829,7 +816,7 @@ namespace BelroVik
         {
             try
             {
-                if (MyPlans.Count > 0)
+                if (Items.Count > 0)
                 {
                     var file = "trainingPlans_" + _userId.Substring("Winter:".Length);
                     await JsonCache.Set(TrainingModel.trainingFolder, file, MyPlans.ToArray());

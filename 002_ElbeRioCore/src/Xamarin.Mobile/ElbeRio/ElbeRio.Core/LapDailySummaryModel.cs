@@ -720,7 +720,7 @@ namespace BelroVik
 
                 if (((activePlanStep == null) ||
                      (activePlanStep != null && activePlanStep.goalDist == 0)) &&
-                    CommonState.Achievements.GetDistanceGoal(CommonState.LocationData.CurrentActivity) > 0 && CommonState.Achievements.GetDistanceGoal(CommonState.LocationData.CurrentActivity) * 1000 <= TodayMetrics.Distance)
+                    CommonState.Settings.DistanceGoal > 0 && CommonState.Settings.DistanceGoal <= TodayMetrics.Distance)
                 {
                     if (!LapDetails.Any(r => r.IsTodayDistanceGoalAchieved))
                     {
