@@ -11,9 +11,12 @@ namespace Microsoft.WindowsAzure.MobileServices
 
         public string ApplicationUri { get; private set; }
 
+        // The service's scripts answer as to this user (their own hidden routes).
+        public MobileServiceUser CurrentUser { get; set; }
+
         public IMobileServiceTable<T> GetTable<T>()
         {
-            return new MobileServiceTable<T>();
+            return new MobileServiceTable<T>(this);
         }
     }
 }

@@ -10,8 +10,8 @@ namespace Microsoft.WindowsAzure.MobileServices
 {
     public class MobileServiceTable<T> : MobileServiceTableQuery<T>, IMobileServiceTable<T>
     {
-        public MobileServiceTable()
-            : base(TableStore.TableNameOf(typeof(T)), rows => rows, new Dictionary<string, string>())
+        public MobileServiceTable(MobileServiceClient client)
+            : base(client, TableStore.TableNameOf(typeof(T)), rows => rows, new Dictionary<string, string>())
         {
         }
 

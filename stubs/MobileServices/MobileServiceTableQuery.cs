@@ -12,9 +12,11 @@ namespace Microsoft.WindowsAzure.MobileServices
     public class MobileServiceTableQuery<T> : IMobileServiceTableQuery<T>
     {
         private readonly Func<IEnumerable<T>, IEnumerable<T>> _apply;
+        private readonly MobileServiceClient _client;
 
-        internal MobileServiceTableQuery(string tableName, Func<IEnumerable<T>, IEnumerable<T>> apply, IDictionary<string, string> parameters)
+        internal MobileServiceTableQuery(MobileServiceClient client, string tableName, Func<IEnumerable<T>, IEnumerable<T>> apply, IDictionary<string, string> parameters)
         {
+            _client = client;
             TableName = tableName;
             _apply = apply;
             Parameters = parameters;
@@ -27,7 +29,7 @@ namespace Microsoft.WindowsAzure.MobileServices
         private MobileServiceTableQuery<T> Then(Func<IEnumerable<T>, IEnumerable<T>> step)
         {
             var apply = _apply;
-            return new MobileServiceTableQuery<T>(TableName, rows => step(apply(rows)), Parameters);
+            return new MobileServiceTableQuery<T>(_client, TableName, rows => step(apply(rows)), Parameters);
         }
 
         public IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate)
@@ -63,12 +65,12 @@ namespace Microsoft.WindowsAzure.MobileServices
             var all = new Dictionary<string, string>(Parameters);
             foreach (var p in parameters)
                 all[p.Key] = p.Value;
-            return new MobileServiceTableQuery<T>(TableName, _apply, all);
+            return new MobileServiceTableQuery<T>(_client, TableName, _apply, all);
         }
 
         public Task<List<T>> ToListAsync()
         {
-            return Task.FromResult(_apply(ServerRoutes.Read<T>(TableName, Parameters)).ToList());
+            return Task.FromResult(_apply(ServerRoutes.Read<T>(TableName, Parameters, _client.CurrentUser?.UserId)).ToList());
         }
 
         public async Task<IEnumerable<T>> ToEnumerableAsync()

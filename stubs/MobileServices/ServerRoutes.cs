@@ -1,6 +1,7 @@
 // Stand-in for the mobile service's route scripts (not served here): the custom `WithParameters` queries that the
 // service answered from the stored Route rows: nearby routes (nearby=true, lat, lon), free-text route search
-// (searchQuery) and the users who ran a route (Profile: routeUsers=true, routeId). Hidden (isPrivate) routes are left out.
+// (searchQuery) and the users who ran a route (Profile: routeUsers=true, routeId). Hidden (isPrivate) routes are left out;
+// a plain read of Route leaves out the hidden routes of users other than the client's current user.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,8 +15,8 @@ namespace Microsoft.WindowsAzure.MobileServices
         // How far from lat/lon a route's centre may be to count as nearby.
         private const double NearbyMeters = 50000;
 
-        // The rows that the query with these parameters starts from.
-        internal static IEnumerable<T> Read<T>(string table, IDictionary<string, string> parameters)
+        // The rows that the query with these parameters, asked by the user, starts from.
+        internal static IEnumerable<T> Read<T>(string table, IDictionary<string, string> parameters, string userId)
         {
             IEnumerable<JObject> rows = null;
             if (table == "Route" && Has(parameters, "nearby", "true"))
@@ -24,6 +25,8 @@ namespace Microsoft.WindowsAzure.MobileServices
                 rows = Search(parameters["searchQuery"]);
             else if (table == "Profile" && Has(parameters, "routeUsers", "true"))
                 rows = RouteUsers(parameters.TryGetValue("routeId", out var routeId) ? routeId : null);
+            else if (table == "Route")
+                rows = TableStore.ReadAll<JObject>("Route").Where(r => (bool?)r["isPrivate"] != true || (string)r["userId"] == userId);
             return rows == null ? TableStore.ReadAll<T>(table) : rows.Select(r => r.ToObject<T>()).ToList();
         }
 

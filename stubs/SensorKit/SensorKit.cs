@@ -2,7 +2,9 @@
 // with `using SensorKitSDK;` in scope, which binds to the namespace SensorKit, so the entry point is the type
 // SensorKit.Instance. The sensors and team users that it reports come from $ELBERIO_HOME/sensorkit.json, written by
 // the phone's user: {"sensors": [SensorModel...], "users": [UserData...]}; none when the file is absent.
-// A sensor's Value (its latest jump reading) is its last jump when the file gives none.
+// A scan (Init) sets each sensor's LastSync to the time of the scan and its AirCount to the jumps it holds;
+// a sensor's Value (its latest jump reading) is its last jump when the file gives none.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -25,8 +27,12 @@ namespace SensorKit
             {
                 _file = Path.Combine(StubHome.Folder, "sensorkit.json");
                 _data = File.Exists(_file) ? JsonConvert.DeserializeObject<SensorKitData>(File.ReadAllText(_file)) ?? new SensorKitData() : new SensorKitData();
-                foreach (var sensor in _data.sensors.Where(s => s.Value == null))
-                    sensor.Value = sensor.AirHistory.OrderBy(i => i.timestamp).LastOrDefault();
+                foreach (var sensor in _data.sensors)
+                {
+                    sensor.LastSync = DateTime.Now;
+                    sensor.AirCount = sensor.AirHistory.Count();
+                    sensor.Value = sensor.Value ?? sensor.AirHistory.OrderBy(i => i.timestamp).LastOrDefault();
+                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using BelroVik;
 using Xunit;
 
@@ -16,6 +17,11 @@ namespace ElbeRio.Tests
 				"pick Pace Low", "type Minutes 2", "tap Add segment", "tap Add segment", "tap Add segment", "tap Remove last");
 			Assert.Contains("[Label] 00:05:00", Screen);
 			Assert.Contains("| My sprints | 00:05:00", Run("tap Save"));
+			Run("tap New interval", "type Interval name Hills", "type Minutes 3", "tap Add segment", "tap Save");
+			string table = File.ReadAllText(Path.Combine(Home, "server", "Interval.json"));
+			Assert.Equal(1, table.Split("My sprints").Length - 1);
+			Assert.Equal(1, table.Split("Hills").Length - 1);
+			Assert.Equal(4, File.ReadAllText(Path.Combine(Home, "server", "IntervalSegment.json")).Split("\"seqId\"").Length - 1);
 
 			Start(Home);
 			string list = Run(OpenIntervals);

@@ -56,6 +56,9 @@ namespace ElbeRio.Tests
 			string favourites = Run("back", "tap Settings", "tap FAVORITE");
 			Assert.Contains("[Label] Favorite", favourites);
 			Assert.Contains("| Nordkette Trail |", favourites);
+			string last = Run("tap Settings", "tap LAST");
+			Assert.Contains("| Isar Walk |", last);
+			Assert.DoesNotContain("Secret Path", last);
 		}
 
 		[Fact]
@@ -74,6 +77,7 @@ namespace ElbeRio.Tests
 			Run("tap Zigzag", "tap Settings", "tap HIDE", "tap OK");
 			Assert.Contains("REVEAL", Run("tap Settings"));
 			Assert.DoesNotContain("Zigzag Hill |", Run("tap CANCEL", "back", "tap Settings", "tap SEARCH", "type search zigzag"));
+			Assert.Contains("| Zigzag Hill |", Run("tap Settings", "tap LAST"));
 		}
 
 		[Fact]

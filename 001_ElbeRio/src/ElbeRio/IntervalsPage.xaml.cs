@@ -109,7 +109,10 @@ namespace ElbeRio
 			var myIntervals = CommonState.Account.Training.MyIntervals;
 			myIntervals.Items.Add(_newInterval);
 			await myIntervals.SaveAsync();
-			await myIntervals.SaveToCloudAsync();
+			// SaveToCloudAsync sends every interval of its model: only the new one goes
+			var upload = new IntervalModel(CommonState.dataFolder, null);
+			upload.Items.Add(_newInterval);
+			await upload.SaveToCloudAsync();
 
 			_newInterval = null;
 			editPanel.IsVisible = false;

@@ -32,6 +32,7 @@ namespace ElbeRio
 
 			UpdateActivityToolbarItem();
 			_report.UpdateFilteredItems();
+			_report.Spotlight?.NotifyPropertyChanged("DisplayValue", "DisplayUnit");
 			UpdateTarget();
 
 			if (_isStartRequested)

@@ -59,6 +59,7 @@ namespace BelroVik
         public void LoadUserModels()
         {
             string userId = UserProfile.userId;
+            CommonState.MobileService.CurrentUser = new MobileServiceUser(userId);
             LapSummary = new LapDailySummaryModel(userId);
             Routes = new RouteDataModel(userId);
             Routes.LoadLocalAsync();

@@ -84,7 +84,7 @@ namespace BelroVik
         public int activityTypeId
         {
             get { return _activityTypeId; }
-            set { SetValue(ref _activityTypeId, value, nameof(activityTypeId), nameof(activityType), nameof(activitySymbol), nameof(image)); }
+            set { SetValue(ref _activityTypeId, value, nameof(activityTypeId), nameof(activityType), nameof(activitySymbol), nameof(image), nameof(IsVideo)); }
         }
 
         int _activityOrder;
@@ -183,7 +183,7 @@ namespace BelroVik
         public string activityUrl
         {
             get { return _activityUrl; }
-            set { SetValue(ref _activityUrl, value, nameof(activityUrl), nameof(IsVideo)); }
+            set { SetValue(ref _activityUrl, value, nameof(activityUrl)); }
         }
 
         // 0 to 1, of the whole plan
@@ -326,7 +326,7 @@ namespace BelroVik
 
         // An activity done by following its web page (opened from the plan's schedule).
         [IgnoreDataMember]
-        public bool IsVideo => !string.IsNullOrEmpty(activityUrl);
+        public bool IsVideo => activityTypeId == 50001;
 
         [IgnoreDataMember]
         public string levelTranslated
