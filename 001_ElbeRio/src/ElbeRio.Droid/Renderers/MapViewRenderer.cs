@@ -138,18 +138,21 @@ namespace ElbeRio
             
 			try {
 				_tracks.Clear ();
+				_googleMap.Clear ();
 
 				if (_formsMap.Tracking == null || _formsMap.Tracking.Count () == 0) {
 					// Move the map camera to where the user is.
-					var position = new LatLng (CommonState.LocationData.LastCoordinate.Latitude, CommonState.LocationData.LastCoordinate.Longitude);
-					var builder = CameraPosition.InvokeBuilder ();
-					builder.Target (position);
-					builder.Zoom (14);
+					if (CommonState.LocationData.LastCoordinate != null) {
+						var position = new LatLng (CommonState.LocationData.LastCoordinate.Latitude, CommonState.LocationData.LastCoordinate.Longitude);
+						var builder = CameraPosition.InvokeBuilder ();
+						builder.Target (position);
+						builder.Zoom (14);
 
-					var cameraPosition = builder.Build ();
-					var cameraUpdate = CameraUpdateFactory.NewCameraPosition (cameraPosition);
+						var cameraPosition = builder.Build ();
+						var cameraUpdate = CameraUpdateFactory.NewCameraPosition (cameraPosition);
 
-					_googleMap.MoveCamera (cameraUpdate);
+						_googleMap.MoveCamera (cameraUpdate);
+					}
 
 					if (_formsMap.Route != null && _formsMap.Route.Count > 0) {
 						if (_formsMap.ShowMulticolorSpeed && !CommonState.IsTrackingOn) {
