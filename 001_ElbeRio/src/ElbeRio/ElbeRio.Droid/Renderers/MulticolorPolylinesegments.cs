@@ -109,7 +109,7 @@ namespace ElbeRio
         {
             if (max != min)
             {
-                return PercentToColor((current) / (max - min));
+                return PercentToColor((current - min) / (max - min));
             } else {
                 // the color scale is based on the max and min speeds, if this
                 // happens, there is only 1 speed and this should be red.
