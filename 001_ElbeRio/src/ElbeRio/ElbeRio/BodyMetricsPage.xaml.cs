@@ -152,7 +152,7 @@ namespace ElbeRio
             var minData = data.Count() == 0 ? 0 : data.Min(b => b.weightConverted);
             var maxData = data.Count() == 0 ? 0 : data.Max(b => b.weightConverted);
             var goalWeight = BelroVik.MathHelper.ConvertWeight(BelroVik.CommonState.Achievements.CurrentWeightGoal);
-            var minY = Math.Min(minData, goalWeight * 0.85);
+            var minY = goalWeight > 0 ? Math.Min(minData, goalWeight * 0.85) : minData;
             if (minY == 0)
             {
                 minY = BelroVik.MathHelper.ConvertWeight(BelroVik.MathHelper.GetAverageWeight(BelroVik.CommonState.Account.UserProfile.isFemale) * 0.85);
