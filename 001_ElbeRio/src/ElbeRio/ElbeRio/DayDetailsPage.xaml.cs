@@ -61,6 +61,8 @@ namespace ElbeRio
             get => new Command(async () =>
                 {
                     IsRefreshing = true;
+                    try
+                    {
                     if (!_isLoaded)
                     {
                         if (String.IsNullOrEmpty(_userId) || CommonState.Account.IsCurrentUser(_userId))
@@ -113,7 +115,9 @@ namespace ElbeRio
                     SetPlotModel();
 
                     _isLoaded = true;
-                    IsRefreshing = false;
+                    }
+                    catch (Exception ex) { Logger.WriteLine(ex); }
+                    finally { IsRefreshing = false; }
                 });
         }
 
