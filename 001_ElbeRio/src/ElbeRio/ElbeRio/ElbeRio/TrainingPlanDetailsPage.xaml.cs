@@ -107,7 +107,9 @@ namespace ElbeRio
             };
             aboutGrid.Children.Add(header);
             aboutGrid.Children.Add(descriptionScroll);
-            aboutGrid.Children.Add(CreatePlanFooter());
+            var aboutFooter = CreatePlanFooter();
+            Grid.SetRow(aboutFooter, 2);
+            aboutGrid.Children.Add(aboutFooter);
 
             aboutPlanPage = new ContentPage
             {
