@@ -31,6 +31,7 @@ namespace ElbeRio
             text.Text = _message;
             _filePath = filePath;
             _route = route;
+            _date = date;
         }
 
         protected override async void OnAppearing()
