@@ -37,6 +37,7 @@ namespace ElbeRio.Tests
 			Assert.Contains("| TURNS(AVG, G) | 2.1", sensor);
 			Assert.Contains("| JUMPS | 1", sensor);
 			Assert.Matches(@"\| 95 \|.*\| 4 \| Turns \| Jumps  \(Delete\)", Run("tap History"));
+			Assert.Contains("| 2.4G | Time | Duration", Run("tap chart"));
 		}
 
 		[Fact]
@@ -48,6 +49,8 @@ namespace ElbeRio.Tests
 			Assert.Contains("[Label] turns(avg, g)", Run("tap chart BarChart"));
 			Assert.Contains("[Label] jumps(max, g)", Run("tap chart BarChart"));
 			Assert.Contains("[Label] stress(avg, %)", Run("tap chart BarChart"));
+			Run("tap chart BarChart");
+			Assert.Contains("[Label] turns(avg, g)", Run("tap chart BarChart"));
 		}
 
 		[Fact]

@@ -186,7 +186,7 @@ namespace ElbeRio
 
         private void OnChartTapped(object sender, EventArgs e)
         {
-            UpdateViews();
+            UpdateViews(true);
         }
 
         private void OnSummaryChartTapped(object sender, EventArgs e)
@@ -205,6 +205,10 @@ namespace ElbeRio
             {
                 currentChartMode = ChartMode.Stress;
                 Report.Spotlight = Report.Items.First(r => r.PropertyName == "stressAvg");
+            }
+            else if (currentChartMode == ChartMode.Stress)
+            {
+                currentChartMode = ChartMode.Scores;
             }
             UpdateViews();
 
