@@ -269,8 +269,13 @@ namespace ElbeRio {
                 switch(_currentReportView) {
                     case ReportViewTypes.Week:
                         catAxis.MajorStep = 1;
+                        var weekDays = _currentDataSorted.ToList();
                         catAxis.LabelFormatter = (x) => {
-                            return OxyPlot.Axes.DateTimeAxis.ToDateTime(x).DayOfWeek.ToString().Substring(0,2);
+                            var index = (int)Math.Round(x);
+                            if (index < 0 || index >= weekDays.Count) {
+                                return string.Empty;
+                            }
+                            return weekDays[index].runDate.DayOfWeek.ToString().Substring(0,2);
                         };
                         break;
                     case ReportViewTypes.Month:
