@@ -67,17 +67,27 @@ namespace ElbeRio
 			{
 				this._isLoading = true;
 
-				await CommonState.Account.Teams.RefreshAsync();
+				try
+				{
+					await CommonState.Account.Teams.RefreshAsync();
 
-				this._isLoaded = true;
+					this._isLoaded = true;
 
-				this.friendsView.ItemsSource = CommonState.Account.Teams.Items;
-				this.requestsView.ItemsSource = CommonState.Account.Teams.FriendRequests;
+					this.friendsView.ItemsSource = CommonState.Account.Teams.Items;
+					this.requestsView.ItemsSource = CommonState.Account.Teams.FriendRequests;
 
-				await CommonState.Account.LoadNewUsersAsync();
+					await CommonState.Account.LoadNewUsersAsync();
 
-				this.newUserView.ItemsSource = CommonState.Account.NewUsers;
-				this._isLoading = false;
+					this.newUserView.ItemsSource = CommonState.Account.NewUsers;
+				}
+				catch (Exception)
+				{
+					this._isLoaded = false;
+				}
+				finally
+				{
+					this._isLoading = false;
+				}
 			}
 		}
 
