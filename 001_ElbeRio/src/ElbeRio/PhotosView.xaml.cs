@@ -101,10 +101,16 @@ namespace ElbeRio
                     Items = items;
                     LoadMissingCommentsAsync();
                 }
-                listView.EndRefresh();
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.WriteLine(ex);
+            }
+            finally
+            {
+                listView.EndRefresh();
+            }
         }
 
         private async void listView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
@@ -139,6 +145,7 @@ namespace ElbeRio
             }
             catch (Exception ex)
             {
+                _isPicLoading = false;
                 Logger.WriteLine(ex);
             }
         }
@@ -182,6 +189,7 @@ namespace ElbeRio
             }
             catch (Exception ex)
             {
+                _isLoadingMissingComments = false;
                 Logger.WriteLine(ex);
             }
         }
@@ -193,7 +201,14 @@ namespace ElbeRio
 
             if (menu != null)
             {
-                await UpdateLikesAsync(menu.BindingContext as IDailyPic);
+                try
+                {
+                    await UpdateLikesAsync(menu.BindingContext as IDailyPic);
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLine(ex);
+                }
             }
         }
 
