@@ -25,6 +25,7 @@ namespace ElbeRio
 
         bool _isDialog = false;
         bool _isPopModal = false;
+        bool _heightShown = false;
 
         public ProfilePage(bool isDialog, bool isPopModal = false)
         {
@@ -141,16 +142,17 @@ namespace ElbeRio
             }
 
             heightText.Text = text;
-            if (CommonState.IsImperial)
+            if (!_heightShown && CommonState.IsImperial)
             {
                 double heightInFeet = CommonState.Account.UserProfile.height * 3.2808399;
                 height.Text = $"{Math.Floor(heightInFeet):F0}";
                 heightIn.Text = $"{((heightInFeet - Math.Floor(heightInFeet)) * 12f):F0}";
             }
-            else
+            else if (!_heightShown)
             {
                 height.Text = $"{(CommonState.Account.UserProfile.height * 100):F0}";
             }
+            _heightShown = true;
 
             if (CommonState.IsImperial)
             {
