@@ -82,6 +82,7 @@ namespace ElbeRio
                     var results = await CrossPermissions.Current.RequestPermissionsAsync(new[] { permission });
                     return results[permission];
                 }
+                return status;
             } catch(Exception)
             {
 
