@@ -628,7 +628,7 @@ namespace BelroVik
             if (currentValue > max)
                 return max;
             else
-                return proposedValue;
+                return Math.Max(min, Math.Min(max, proposedValue));
         }
     }
 
