@@ -42,7 +42,7 @@ namespace ElbeRio
             IsRefreshing = true;
 
             IsRefreshing = false;
-            sensorsView.ItemsSource = SensorData.sensorSummary;
+            sensorsView.ItemsSource = SensorData?.sensorSummary;
             StressChart = GetStressChart();
             SymmetryChart = GetSymmetryChart();
             hasRefreshed = true;
