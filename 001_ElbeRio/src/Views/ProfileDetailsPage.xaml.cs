@@ -90,6 +90,9 @@ namespace ElbeRio
             catch (Exception e)
             {
                 Logger.WriteLine(e);
+                _isLoading = false;
+                this.progress.IsRunning = false;
+                this.progress.IsVisible = false;
             }
         }
 
