@@ -45,8 +45,16 @@ namespace ElbeRio
                 if (tag != null && this.TagSummary != null && this.TagSummary.HasMoreItems && TagSummary.IndexOf(tag) == TagSummary.Count - 1)
                 {
                     _isTagsLoading = true;
-                    await TagSummary.LoadMoreItemsAsync();
-                    _isTagsLoading = false;
+                    try
+                    {
+                        await TagSummary.LoadMoreItemsAsync();
+                    }
+                    catch (Exception)
+                    { }
+                    finally
+                    {
+                        _isTagsLoading = false;
+                    }
                 }
             }
         }
