@@ -286,8 +286,10 @@ namespace BelroVik
 					t += (t1.pace * t1.distance);
 					distance += t1.distance;
 				}
-				averagePace = (averagePace + t1.pace) * 0.5;
+				averagePace += t1.pace;
 			}
+			if (this.Items.Count > 0)
+				averagePace /= this.Items.Count;
 
 			return t;
 		}
@@ -403,6 +405,7 @@ namespace BelroVik
 			if (SelectedItem != null) 
 			{
 				CommonState.OnSpeakIntervalStart (this, SelectedItem, IntervalAnnouncement.IntervalStarted);
+				SelectedItem.Completed -= segment_Completed;
 				SelectedItem.Completed += segment_Completed;
 				IsTrackingStarted = true;
 				IsTrackingPaused = false;
@@ -434,6 +437,7 @@ namespace BelroVik
 		void segment_Completed (IntervalSegment current)
 		{
 			current.Stop ();
+			current.Completed -= segment_Completed;
 
 			var next = GetNext ();
 
@@ -442,6 +446,7 @@ namespace BelroVik
 				current.IsSelected = false;
 				next.IsSelected = true;
 				SelectedItem = next;
+				next.Completed -= segment_Completed;
 				next.Completed += segment_Completed;
 				next.Start();
 			} 
@@ -684,9 +689,8 @@ namespace BelroVik
 			catch(Exception ex)
 			{
 				Logger.WriteLine (ex);
+				throw;
 			}
-
-			return null;
 		}
 
 	}
