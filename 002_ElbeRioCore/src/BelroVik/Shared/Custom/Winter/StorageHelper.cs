@@ -70,8 +70,9 @@ namespace BelroVik
                     sc.Headers.Add("Content-Type", "application/octet-stream");
                     sc.Headers.Add("x-ms-blob-type", "BlockBlob");
 
-                    using (await client.PutAsync(new Uri(fileUrl, UriKind.Absolute), sc))
+                    using (HttpResponseMessage response = await client.PutAsync(new Uri(fileUrl, UriKind.Absolute), sc))
                     {
+                        response.EnsureSuccessStatusCode();
                         Logger.WriteLine("CLOUD UPLOADED " + fileName);
                     }
                 }
@@ -87,8 +88,9 @@ namespace BelroVik
                     sc.Headers.Add("Content-Type", "application/octet-stream");
                     sc.Headers.Add("x-ms-blob-type", "BlockBlob");
 
-                    using (await client.PutAsync(new Uri(fileUrl, UriKind.Absolute), sc))
+                    using (HttpResponseMessage response = await client.PutAsync(new Uri(fileUrl, UriKind.Absolute), sc))
                     {
+                        response.EnsureSuccessStatusCode();
                         Logger.WriteLine($"CLOUD UPLOADED {fileName} -> {fileName}");
                     }
                 }
@@ -247,10 +249,11 @@ namespace BelroVik
                     }
                 }
 
-                Stream fromStream = await file.OpenAsync(FileAccess.Read);
-                Stream toStream = await (await destinationFolder.CreateFileAsync(file.Name, CreationCollisionOption.ReplaceExisting)).OpenAsync(FileAccess.ReadAndWrite);
-
-                await fromStream.CopyToAsync(toStream);
+                using (Stream fromStream = await file.OpenAsync(FileAccess.Read))
+                using (Stream toStream = await (await destinationFolder.CreateFileAsync(file.Name, CreationCollisionOption.ReplaceExisting)).OpenAsync(FileAccess.ReadAndWrite))
+                {
+                    await fromStream.CopyToAsync(toStream);
+                }
             }
             catch(Exception ex)
             {
@@ -273,7 +276,7 @@ namespace BelroVik
                     foreach (LocationSources loc in items)
                     {
                         LocationSources newLoc = ParseLocationFileName(loc.fileName);
-                        if (loc != null && loc.activityTime != DateTimeOffset.MinValue)
+                        if (newLoc != null && loc.activityTime == DateTimeOffset.MinValue)
                             loc.activityTime = newLoc.activityTime;
                     }
 
@@ -290,8 +293,8 @@ namespace BelroVik
                             time = loc.activityTime;
                             try
                             {
-                                bool ok = false;
-                                if (!await folder.ContainsFileAsync(loc.fileName))
+                                bool ok = await folder.ContainsFileAsync(loc.fileName);
+                                if (!ok)
                                 {
                                     string url = $"http://{CommonState.mobileServicesPrefix}.blob.core.windows.net/locationsrc/{loc.fileName}";
                                     Logger.WriteLine("* DOWNLOADING LocationSources " + url);
