@@ -38,14 +38,22 @@ namespace BelroVik
 
         private async void _timer_Elapsed(object sender, EventArgs e)
         {
-            await Task.Run(async () =>
+            try
             {
-                if (IsInitialized && !IsSynchronizing && DateTime.Now - _lastSyncDate > TIME_BETWEEN_SYNC)
+                await Task.Run(async () =>
                 {
-                    Logger.WriteLine("SYNC ATTEMPT");
-                    await SyncAsync();
-                }
-            });
+                    if (IsInitialized && !IsSynchronizing && DateTime.Now - _lastSyncDate > TIME_BETWEEN_SYNC)
+                    {
+                        Logger.WriteLine("SYNC ATTEMPT");
+                        await SyncAsync();
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                IsSynchronizing = false;
+                Logger.WriteLine($"SYNC FAILED: {ex.Message}");
+            }
         }
 
         private async Task SyncAsync()
