@@ -407,13 +407,10 @@ namespace BelroVik
 					},
 					(List<Route> result) => {
 						if (result != null && result.Count > 0) {
-							var itemsRaw = result.Where(r => r.id != null);
-							if (itemsRaw != null && itemsRaw.Count() > 0) {
-								allUserRoutes = new List<Route>(itemsRaw);
-								var itemsDay = result.Where(r => r.startTime.Date == date.Date);
-								if (itemsDay != null && itemsDay.Count() > 0) {
-									userDayRoutes = new List<Route>(itemsDay);
-								}
+							allUserRoutes = new List<Route>(result);
+							var itemsDay = result.Where(r => r.startTime.Date == date.Date);
+							if (itemsDay != null && itemsDay.Count() > 0) {
+								userDayRoutes = new List<Route>(itemsDay);
 							}
 						}
 					});
@@ -895,6 +892,7 @@ namespace BelroVik
 				double minElevation = double.MaxValue;
 				double maxSpeed = 0;
 				double avgSpeed = 0;
+				int speedSamples = 0;
 				foreach (TrackingLocation current in segment.locations)
 				{
 					if (last != null) {
@@ -908,7 +906,7 @@ namespace BelroVik
 						if (current.Speed > maxSpeed)
 							maxSpeed = current.Speed;
 						if (current.Speed > 0)
-							avgSpeed = (current.Speed + avgSpeed) / 2.0; 
+							avgSpeed += (current.Speed - avgSpeed) / ++speedSamples;
 					}
 					last = current;
 				}
