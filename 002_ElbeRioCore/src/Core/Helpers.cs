@@ -336,6 +336,13 @@ namespace BelroVik
 					}
 				}
                                         
+				if (summary == null)
+				{
+					return string.Format("{0} {1}",
+						 msg,
+						 CommonState.webSite);
+				}
+
 				return string.Format("{0} {1:hh\\:mm\\:ss} {2}",
 						 msg,
 						 TimeSpan.FromSeconds(summary.dayActivityTotalDuration),
