@@ -96,6 +96,11 @@ namespace BelroVik
                 return 0.000621371192 * arg;
             }
 
+            if (CommonState.CurrentUnits == MeasurementUnits.Nautical)
+            {
+                return arg / 1852.0;
+            }
+
             return 0.001 * arg;
         }
 
@@ -104,6 +109,11 @@ namespace BelroVik
             if (CommonState.IsImperial)
             {
                 return arg * 2.23693629;
+            }
+
+            if (CommonState.CurrentUnits == MeasurementUnits.Nautical)
+            {
+                return arg * 3.6 / 1.852;
             }
 
             return arg * 3.6;
@@ -472,10 +482,10 @@ namespace BelroVik
             }
 			else if (intensityMET > 6)
 			{
-				exerciseLossRatePerHour = 0.0121;
+				exerciseLossRatePerHour = weightKg * 0.0121;
 			} else
 			{
-				exerciseLossRatePerHour = 0.0079;                                
+				exerciseLossRatePerHour = weightKg * 0.0079;                                
 			}
             
             var proportionOfDayAwake = includeDayDehydration ? (DateTime.Now - DateTime.Now.Date).TotalHours / 24 : 0;
