@@ -100,7 +100,10 @@ namespace BelroVik
         void _timer_Tick(object sender, EventArgs e)
         {
             if (CurrentInterval.IsTrackingPaused)    //on pause, don't trigger any sound event!
+            {
+                _startTime = DateTimeOffset.Now - _intervalDuration;
                 return;
+            }
 
             _intervalDuration = DateTimeOffset.Now - _startTime;
             UpdateTrackingTime();
@@ -163,6 +166,8 @@ namespace BelroVik
 
             if (intervalType == (int)IntervalTypes.Distance)
             {
+                _intervalDuration += lastDuration;
+
                 //update the progress bar
                 if (distance > 0)
                 {
