@@ -119,7 +119,7 @@ namespace BelroVik
         public ObservableCollection<VendorCatalog> Items
         {
             get { return _items; }
-            set { IsDataLoaded = true; SetValue(ref _items, value, nameof(Items), nameof(ProductImages)); }
+            set { IsDataLoaded = true; SetValue(ref _items, value, nameof(Items), nameof(ProductImages), nameof(ProductsGrouped)); }
         }
 
         public IEnumerable<string> ProductImages
@@ -141,7 +141,7 @@ namespace BelroVik
         {
             try
             {
-                await JsonCache.Set(CommonState.dataFolder, "vendorcatalog", Items.ToArray());
+                await JsonCache.Set(CommonState.dataFolder, $"vendorcatalog_{CommonState.shortAppName.ToLower()}", Items.ToArray());
             }
             catch (Exception ex)
             {
