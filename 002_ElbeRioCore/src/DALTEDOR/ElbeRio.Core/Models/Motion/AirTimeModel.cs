@@ -93,6 +93,7 @@ namespace BelroVik
             }
             catch (Exception ex)
             {
+                _isSaving = false;
                 Logger.WriteLine(ex);
             }
         }
