@@ -118,7 +118,7 @@ namespace BelroVik
         public int resortStatus
         {
             get { return _resortStatus; }
-            set { SetValue(ref _resortStatus, value, nameof(resortStatus)); }
+            set { SetValue(ref _resortStatus, value, nameof(resortStatus), nameof(resortStatusDisplay)); }
         }
 
         private double _newSnowMin;
@@ -198,7 +198,7 @@ namespace BelroVik
         public string primarySurfaceCondition
         {
             get { return _primarySurfaceCondition; }
-            set { SetValue(ref _primarySurfaceCondition, value, nameof(primarySurfaceCondition)); }
+            set { SetValue(ref _primarySurfaceCondition, value, nameof(primarySurfaceCondition), nameof(resortStatusDisplay)); }
         }
 
         private string _resortType;
