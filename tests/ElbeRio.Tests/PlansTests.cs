@@ -27,10 +27,9 @@ namespace ElbeRio.Tests
 		{
 			WritePlans();
 			Run(OpenPlans);
-			Run("tap First 5K", "tap Schedule");
+			Run("tap 10K runner", "back", "tap First 5K", "tap Schedule");
 			Assert.Contains(Day(0) + "| Running | 3.0", Screen);
 			Assert.Contains(Day(2) + "| Running | 5.0", Screen);
-			Run("back", "tap 10K runner");
 
 			Start(Home);
 			Run(OpenPlans);

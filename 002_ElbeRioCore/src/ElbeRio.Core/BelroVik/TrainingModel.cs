@@ -816,7 +816,7 @@ namespace BelroVik
         {
             try
             {
-                if (Items.Count > 0)
+                if (MyPlans.Count > 0)
                 {
                     var file = "trainingPlans_" + _userId.Substring("Winter:".Length);
                     await JsonCache.Set(TrainingModel.trainingFolder, file, MyPlans.ToArray());
