@@ -29,7 +29,10 @@ namespace BelroVik
             {
                 SetValue(ref _endTime, value, "EndTime", "Calories", "Hydration", "PaceTime");
 
-                Hydration = MathHelper.CalculateDehydration(Duration, CommonState.Account.UserProfile.weight, CommonState.LocationData.CurrentActivity.MET, false);
+                if (CommonState.LocationData.CurrentActivity != null)
+                {
+                    Hydration = MathHelper.CalculateDehydration(Duration, CommonState.Account.UserProfile != null ? CommonState.Account.UserProfile.weight : 75, CommonState.LocationData.CurrentActivity.MET, false);
+                }
             }
         }
 
@@ -413,7 +416,7 @@ namespace BelroVik
             var triplets = CommonState.Account.LiveTracking.Items.Where(
                 p => p.Speed > 0 &&
                 p.Time >= StartTime &&
-                p.Speed < CommonState.LocationData.CurrentActivity.speed * 3);
+                (CommonState.LocationData.CurrentActivity == null || p.Speed < CommonState.LocationData.CurrentActivity.speed * 3));
 
             if (triplets != null && triplets.Count() > 0)
             {
@@ -467,7 +470,12 @@ namespace BelroVik
                 endTime = EndTime;
             }
 
-            Calories = MathHelper.CalculateCalories(CommonState.LocationData.CurrentActivity.MET, CommonState.Account.UserProfile.weight, (endTime - StartTime).TotalSeconds);
+            if (CommonState.LocationData.CurrentActivity == null)
+            {
+                return;
+            }
+
+            Calories = MathHelper.CalculateCalories(CommonState.LocationData.CurrentActivity.MET, CommonState.Account.UserProfile != null ? CommonState.Account.UserProfile.weight : 75, (endTime - StartTime).TotalSeconds);
         }
     }
 }
