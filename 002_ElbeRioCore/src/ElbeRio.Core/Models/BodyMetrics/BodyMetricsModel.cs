@@ -66,7 +66,7 @@ namespace BelroVik
             get
             {
                 if (Today != null)
-                    return Today.weight > CommonState.Settings.WeightGoal && Today.weight > 0 ? CommonState.Settings.WeightGoal / Today.weight :0;
+                    return Today.weight > 0 ? (Today.weight > CommonState.Settings.WeightGoal ? CommonState.Settings.WeightGoal / Today.weight : 1) : 0;
 
                 return 0;
             }
