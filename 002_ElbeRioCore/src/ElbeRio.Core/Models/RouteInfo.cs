@@ -543,7 +543,7 @@ namespace BelroVik
 
             // activity type
             var activityType = this.activityType;
-            var activityCanonical = DashedName(activityType.activityName); // to canonical 
+            var activityCanonical = DashedName(activityType?.activityName); // to canonical 
             
             //
             // country
