@@ -76,6 +76,7 @@ namespace BelroVik
             }
             catch(Exception ex)
             {
+                _isSaving = false;
                 Logger.WriteLine(ex);
             }
         }
