@@ -205,7 +205,7 @@ namespace ElbeRio
 					message = ElbeRio.Properties.Resources.SlowDown;
 					break;
 				case IntervalAnnouncement.IntervalStarted:
-
+					if (segment == null) return;
 					PaceTypes segmentPaceType = segment.GetSegmentPaceType();
 					var speedText = ElbeRio.Properties.Resources.AtLowPace;
 					if (segmentPaceType == PaceTypes.High)
