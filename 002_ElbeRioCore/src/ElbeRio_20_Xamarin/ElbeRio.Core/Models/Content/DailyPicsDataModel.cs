@@ -222,6 +222,12 @@ namespace BelroVik
                 if (pic.id == null)
                 {
                     await _dailyPicsTable.InsertAsync(pic);
+                    var cached = await JsonCache.GetFromCache<List<DailyPics>>(picsFolder, _missingFile);
+                    if (cached != null && cached.RemoveAll(p => p.fileName == pic.fileName) > 0)
+                    {
+                        cached.Add(pic);
+                        await JsonCache.Set(picsFolder, _missingFile, cached);
+                    }
                 }
 
                 if (!string.IsNullOrEmpty(pic.fileUrl))
