@@ -61,7 +61,7 @@ namespace BelroVik
             {
                 if (ReportingType == ReportingValueType.Trend) 
                 {
-                    var val = GetDouble();
+                    var val = Source == null ? 0 : GetDouble();
                     if (val < 0)
                     {
                         return ReportingModel.GetCharById("down");
