@@ -502,7 +502,7 @@ namespace BelroVik
             string canonical = null;
             string typeName = null;
 
-            typeName = DashedName(activityType.activityName);
+            typeName = DashedName(activityType?.activityName);
 
             var canonicalRegion = ConvertCountryToCanonical(country);
             var canonicalState = ConvertStateToCanonical(state);
