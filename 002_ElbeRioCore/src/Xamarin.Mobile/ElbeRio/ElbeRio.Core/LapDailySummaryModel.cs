@@ -153,7 +153,7 @@ namespace BelroVik
         {
             if (Items.Count > 0)
             {
-                var maxVertical = Items.Where(l => l.vertical > 0).Max(s => s.vertical);
+                var maxVertical = Items.Where(l => l.vertical > 0).Select(s => s.vertical).DefaultIfEmpty().Max();
                 var todayVertical = Items.LastOrDefault().vertical;
                 KeyValue[] verticalItems = new[]{
                     new KeyValue(){ Key = "MAX. VERT.", Value = maxVertical },
@@ -451,7 +451,7 @@ namespace BelroVik
                             {
 
                                 var slope = (Math.Asin(ratio) * 180) / Math.PI;
-                                if (Math.Abs(slope - _lapMaxSlope) > 0)
+                                if (slope > _lapMaxSlope)
                                 {
                                     _lapMaxSlope = slope;
                                 }
@@ -966,6 +966,12 @@ namespace BelroVik
                             string types = "";
                             summary.distance = 0;
                             summary.runCount = 0;
+                            summary.vertical = 0;
+                            summary.kcal = 0;
+                            summary.steps = 0;
+                            summary.dayRunDuration = 0;
+                            summary.dayActivityTotalDuration = 0;
+                            summary.airTimeSec = 0;
                             foreach (var l in laps)
                             {
                                 if (string.IsNullOrEmpty(types))
@@ -975,6 +981,12 @@ namespace BelroVik
 
                                 summary.distance += l.distance;
                                 summary.runCount++;
+                                summary.vertical += Math.Abs(l.vertical);
+                                summary.kcal += l.kcal;
+                                summary.steps += l.steps;
+                                summary.dayRunDuration += l.Duration;
+                                summary.dayActivityTotalDuration += l.Duration;
+                                summary.airTimeSec += l.airTimeSec;
                             }
                             summary.activityTypes = types;
                         }
