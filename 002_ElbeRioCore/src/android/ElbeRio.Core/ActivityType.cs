@@ -412,7 +412,7 @@ namespace BelroVik
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _activityTypeId.GetHashCode();
         }
 
         public double GetActivityPace(PaceTypes paceType)
