@@ -338,12 +338,9 @@ namespace BelroVik
             get
             {
                 var laps = CommonState.Account.LapSummary.LapDetails;
-                if (laps != null && laps.Count > 0)
-                {
-                    var runBal = GoalRuns - laps.Count;
-                    if(runBal>0)
-                        return runBal;
-                }
+                var runBal = GoalRuns - (laps != null ? laps.Count : 0);
+                if(runBal>0)
+                    return runBal;
                 return 0;
             }
         }
@@ -353,7 +350,8 @@ namespace BelroVik
         {
             get
             {
-                var vertBal = GoalVertical - CommonState.Account.LapSummary.TodayMetrics.Vertical;
+                var summary = CommonState.Account.LapSummary;
+                var vertBal = GoalVertical - (summary != null ? summary.TodayMetrics.Vertical : 0);
                 if (vertBal > 0)
                     return vertBal;
                 return 0;
