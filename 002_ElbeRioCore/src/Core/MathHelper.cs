@@ -265,20 +265,20 @@ namespace BelroVik
 			//a = sin²(Δlat/2) + cos(lat1).cos(lat2).sin²(Δlong/2)
 			//c = 2.atan2(√a, √(1−a))
 			//d = R.c
-			double r1 = Math.PI / 180;
-			double r2 = 6371;
-			double lat1 = prevLat * r1;
-			double lon1 = prevLong * r1;
-			double lat2 = currLat * r1;
-			double lon2 = currLong * r1;
+			double degToRad = Math.PI / 180;
+			double earthRadiusKm = 6371;
+			double lat1 = prevLat * degToRad;
+			double lon1 = prevLong * degToRad;
+			double lat2 = currLat * degToRad;
+			double lon2 = currLong * degToRad;
 
-			double d = lat2 - lat1;
-			double dd = lon2 - lon1;
+			double dLat = lat2 - lat1;
+			double dLon = lon2 - lon1;
 
-			double a = Math.Sin(d / 2) * Math.Sin(d / 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dd / 2) * Math.Sin(dd / 2);
+			double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
 			double c = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1.0 - a));
 
-			return r2 * c * 1000;
+			return earthRadiusKm * c * 1000;
 		}
 
         public static string GetMetersUnits()
