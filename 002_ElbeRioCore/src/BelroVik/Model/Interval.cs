@@ -270,28 +270,28 @@ namespace BelroVik
 		{
 			this.distance = 0;
 			this.averagePace = 0;
-			var t = 0.0;
-			foreach (var t1 in this.Items)
+			var total = 0.0;
+			foreach (var segment in this.Items)
 			{
-				if (t1.intervalType == 0) 
+				if (segment.intervalType == IntervalType.Time) 
 				{
-					t += t1.duration;
+					total += segment.duration;
 
-					if (t1.pace > 0) {
-						distance += t1.duration / t1.pace;	
+					if (segment.pace > 0) {
+						distance += segment.duration / segment.pace;	
 					}
 				} 
 				else 
 				{
-					t += (t1.pace * t1.distance);
-					distance += t1.distance;
+					total += (segment.pace * segment.distance);
+					distance += segment.distance;
 				}
-				averagePace += t1.pace;
+				averagePace += segment.pace;
 			}
 			if (this.Items.Count > 0)
 				averagePace /= this.Items.Count;
 
-			return t;
+			return total;
 		}
 
 		public void Append(IntervalSegment segment)
@@ -346,9 +346,9 @@ namespace BelroVik
 
 		public void DeselectAll()
 		{
-			foreach (var val in this.Items)
+			foreach (var segment in this.Items)
 			{
-				val.IsSelected = false;
+				segment.IsSelected = false;
 			}
 			this.SelectedItem = null;
 		}
@@ -359,17 +359,17 @@ namespace BelroVik
 
 			if (this.totalDuration > 0) 
 			{
-				foreach (var t in this.Items) 
+				foreach (var segment in this.Items) 
 				{
-					double t1 = 0;
+					double segmentDuration = 0;
 
-					if (t.intervalType == 0) {
-						t1 = t.duration;
+					if (segment.intervalType == IntervalType.Time) {
+						segmentDuration = segment.duration;
 					} else {
-						t1 = t.pace * t.distance;
+						segmentDuration = segment.pace * segment.distance;
 					}
 
-					t.percent = t1 / this.totalDuration;
+					segment.percent = segmentDuration / this.totalDuration;
 				}
 			}
 		}
