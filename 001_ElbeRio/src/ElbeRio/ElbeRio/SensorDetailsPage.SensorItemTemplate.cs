@@ -29,18 +29,18 @@ namespace ElbeRio
                 deleteItem.SetBinding(MenuItem.CommandParameterProperty, ".");
                 cell.ContextActions.Add(deleteItem);
 
-                var egGrid = new Grid
+                var grid = new Grid
                 {
                     ColumnDefinitions = { new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) }, new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) }, new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) } },
                     RowDefinitions = { new RowDefinition { Height = new GridLength(1, GridUnitType.Star) }, new RowDefinition { Height = GridLength.Auto } }
                 };
 
-                var egLayoutHeart = new StackLayout
+                var turnsLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                     VerticalOptions = LayoutOptions.Center
                 };
-                var egLabelHeart = new Label
+                var turnsIcon = new Label
                 {
                     FontSize = 24,
                     TextColor = AppConstants.AppFrameworkLightColor,
@@ -53,34 +53,34 @@ namespace ElbeRio
                         Android = "winter.ttf#winter"
                     }
                 };
-                egLayoutHeart.Children.Add(egLabelHeart);
-                var egLabelTurns = new Label
+                turnsLayout.Children.Add(turnsIcon);
+                var turnsLabel = new Label
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
                     VerticalOptions = LayoutOptions.Center,
                     TextColor = AppConstants.AppFrameworkExtraDarkColor
                 };
-                egLabelTurns.SetBinding(Label.TextProperty, "turns");
-                egLayoutHeart.Children.Add(egLabelTurns);
-                egGrid.Children.Add(egLayoutHeart);
+                turnsLabel.SetBinding(Label.TextProperty, "turns");
+                turnsLayout.Children.Add(turnsLabel);
+                grid.Children.Add(turnsLayout);
 
-                var egLabelTurnsCaption = new Label
+                var turnsCaption = new Label
                 {
                     HorizontalOptions = LayoutOptions.Center,
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     Text = Translate("Turns"),
                     TextColor = AppConstants.AppFrameworkLightColor
                 };
-                Grid.SetRow(egLabelTurnsCaption, 1);
-                egGrid.Children.Add(egLabelTurnsCaption);
+                Grid.SetRow(turnsCaption, 1);
+                grid.Children.Add(turnsCaption);
 
-                var egLayoutAim = new StackLayout
+                var jumpsLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                     VerticalOptions = LayoutOptions.Center
                 };
-                Grid.SetColumn(egLayoutAim, 1);
-                var egLabelFootsteps = new Label
+                Grid.SetColumn(jumpsLayout, 1);
+                var jumpsIcon = new Label
                 {
                     FontSize = 24,
                     TextColor = AppConstants.AppFrameworkLightColor,
@@ -93,28 +93,28 @@ namespace ElbeRio
                         Android = "winter.ttf#winter"
                     }
                 };
-                egLayoutAim.Children.Add(egLabelFootsteps);
-                var egLabelJumps = new Label
+                jumpsLayout.Children.Add(jumpsIcon);
+                var jumpsLabel = new Label
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
                     VerticalOptions = LayoutOptions.Center,
                     TextColor = AppConstants.AppFrameworkExtraDarkColor
                 };
-                egLabelJumps.SetBinding(Label.TextProperty, "aircount");
-                egLayoutAim.Children.Add(egLabelJumps);
-                egGrid.Children.Add(egLayoutAim);
+                jumpsLabel.SetBinding(Label.TextProperty, "aircount");
+                jumpsLayout.Children.Add(jumpsLabel);
+                grid.Children.Add(jumpsLayout);
 
-                var egLabelJumpsCaption = new Label
+                var jumpsCaption = new Label
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     Text = Translate("Jumps"),
                     TextColor = AppConstants.AppFrameworkLightColor
                 };
-                Grid.SetColumn(egLabelJumpsCaption, 1);
-                Grid.SetRow(egLabelJumpsCaption, 1);
-                egGrid.Children.Add(egLabelJumpsCaption);
+                Grid.SetColumn(jumpsCaption, 1);
+                Grid.SetRow(jumpsCaption, 1);
+                grid.Children.Add(jumpsCaption);
 
-                cell.View = egGrid;
+                cell.View = grid;
                 return cell;
             });
         }
