@@ -106,10 +106,10 @@ namespace ElbeRio
             {
                 if (await page.DisplayAlert(Resources.MsgFriendsTitle, string.Format(Resources.MsgViewStatsFriends, user.name), Resources.OK, Resources.Cancel))
                 {
-                    var msgInviteSent = await CommonState.Account.Teams.InviteFriendByUserIdAsync(user.userId);
-                    if (msgInviteSent != null)
+                    var inviteError = await CommonState.Account.Teams.InviteFriendByUserIdAsync(user.userId);
+                    if (inviteError != null)
                     {
-                        await page.DisplayAlert(Resources.MsgInviteTitle, string.Format("{0}", msgInviteSent), Resources.OK);
+                        await page.DisplayAlert(Resources.MsgInviteTitle, inviteError, Resources.OK);
                     }
                     else
                     {

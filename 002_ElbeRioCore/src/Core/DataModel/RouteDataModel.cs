@@ -21,7 +21,7 @@ namespace BelroVik
         private const int QUOTA_DELAY_MINUTE_MS = 60000;
         private const int QUOTA_DELAY_EACH_MS = 2000;
         private const int GEOCODE_RETRIES = 3;
-        private const string LICENSE_PREFIX = "Winter:";
+        private const string USER_ID_PREFIX = "Winter:";
 
 		public IMobileServiceTable<Route> _routeTable = null;
 		public IMobileServiceTable<RouteInfo> _routeInfoTable = null;
@@ -128,10 +128,10 @@ namespace BelroVik
             
             CacheDataLoader = new DataLoader(true);
 			_userId = userId;
-			_catalogNearby = String.Format("nearby_{0}", _userId.Substring(LICENSE_PREFIX.Length));
-			_catalogFavorite = String.Format("favorite_{0}", _userId.Substring(LICENSE_PREFIX.Length));
-            _catalogFavoriteIds = String.Format("favoriteIds_{0}", _userId.Substring(LICENSE_PREFIX.Length));
-			_catalogUser = String.Format("user_{0}", _userId.Substring(LICENSE_PREFIX.Length));
+			_catalogNearby = String.Format("nearby_{0}", _userId.Substring(USER_ID_PREFIX.Length));
+			_catalogFavorite = String.Format("favorite_{0}", _userId.Substring(USER_ID_PREFIX.Length));
+            _catalogFavoriteIds = String.Format("favoriteIds_{0}", _userId.Substring(USER_ID_PREFIX.Length));
+			_catalogUser = String.Format("user_{0}", _userId.Substring(USER_ID_PREFIX.Length));
         }
 
 		public async Task SaveUserRoutesAsync() {
@@ -398,7 +398,7 @@ namespace BelroVik
 		private bool _isLoadingRouteHistory = false;
 		public async Task<IList<Route>> LoadRoutesForUserByDate(string userId, DateTimeOffset date) {
 			try {
-				string routesUserFile = String.Format("user_{0}", userId.Substring(LICENSE_PREFIX.Length));
+				string routesUserFile = String.Format("user_{0}", userId.Substring(USER_ID_PREFIX.Length));
 				List<Route> allUserRoutes = new List<Route>(), userDayRoutes = new List<Route>();
 
 				await CacheDataLoader.LoadAsync(
@@ -473,7 +473,7 @@ namespace BelroVik
 					return;
 				}
 				_isLoadingRouteHistory = true;
-				string routesFile = String.Format("user_{0}", _userId.Substring(LICENSE_PREFIX.Length));
+				string routesFile = String.Format("user_{0}", _userId.Substring(USER_ID_PREFIX.Length));
 				#region Immediate Cache collections
 				if (UserRoutes == null || UserRoutes.Count == 0) {
 					await CacheDataLoader.LoadAsync(
@@ -853,7 +853,7 @@ namespace BelroVik
 			using (Stream imageStream = await GeoHelper.GetGoogleStaticMapAsync(route.encPoints, null)) {
 				if (imageStream != null && imageStream.Length > 0) {
 					string routeImageFileName = String.Format("tmpRoute_{0}_{1}_{2:yyyyMMddhhmmssffff}.png",
-						route.userId.Substring(LICENSE_PREFIX.Length).ToLower(),
+						route.userId.Substring(USER_ID_PREFIX.Length).ToLower(),
 						route.activityTypeId,
 						route.startTime);
 					using (Stream fs = await (await (await (await FileSystem.Current.LocalStorage.CreateFolderAsync(_folder, CreationCollisionOption.OpenIfExists))

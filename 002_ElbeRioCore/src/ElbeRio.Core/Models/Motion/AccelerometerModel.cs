@@ -151,11 +151,11 @@ namespace BelroVik
                 }
 
 
-                double curReadng = _prev.Value;
+                double prevReading = _prev.Value;
                 double newReading = _last.Value;
 
 
-                if (newReading < curReadng)
+                if (newReading < prevReading)
                 {
                     if (_trend > 0)
                     {
@@ -176,7 +176,7 @@ namespace BelroVik
                     }
 
                 }
-                else if (newReading > curReadng)
+                else if (newReading > prevReading)
                 {
                     if (_trend < 0)
                     {
