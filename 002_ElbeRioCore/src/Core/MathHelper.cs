@@ -191,7 +191,7 @@ namespace BelroVik
 			return val;
 		}
 
-		public static double GetHamwiiWeight(bool isFemale, double height)
+		public static double GetHamwiWeight(bool isFemale, double height)
 		{
 			double val = 0.0;
 

@@ -746,11 +746,11 @@ namespace BelroVik
             var lapUpdate = LapDetails.FirstOrDefault(l => l.activityTime == updateLap.activityTime);
         }
 
-        public async Task AddLapAsync(Lap lap, DateTimeOffset lastTime, bool ignoreCalorieCalulation = false)
+        public async Task AddLapAsync(Lap lap, DateTimeOffset lastTime, bool ignoreCalorieCalculation = false)
         {
             try
             {
-                if (!ignoreCalorieCalulation)
+                if (!ignoreCalorieCalculation)
                     lap.kcal = MathHelper.CalculateCalories(CommonState.LocationData.CurrentActivity.MET,
                         CommonState.Account.UserProfile.weight, lap.Duration);
 
@@ -828,7 +828,7 @@ namespace BelroVik
                 CommonState.Account.Training.SetProgressAsync(summary);
                 ResetLap();
                 CommonState.UpdateDisplayStatistics(summary);
-                NotifyProperies();
+                NotifyProperties();
                 if (CommonState.LocationData.CurrentActivity.calcMethod == 0)
                 {
                     CommonState.OnSpeakActivity(ActivityMetrics, lap);
@@ -852,7 +852,7 @@ namespace BelroVik
             }
         }
 
-        private void NotifyProperies()
+        private void NotifyProperties()
         {
            
             OnPropertyChanged("CurrentSummary");
@@ -992,7 +992,7 @@ namespace BelroVik
                         }
                         await SaveLapSummaryAsync(true);
                     }
-                    NotifyProperies();
+                    NotifyProperties();
                 }
             }
             catch (Exception ex)
