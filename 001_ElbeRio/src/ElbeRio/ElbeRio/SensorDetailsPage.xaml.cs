@@ -14,7 +14,7 @@ using Entry = Microcharts.Entry;
 using LineMode = Microcharts.LineMode;
 using Legend = Microcharts.Legend;
 using RadarChart = Microcharts.RadarChart;
-using TimeSeriesChart = Microcharts.LineChart;
+using LineChart = Microcharts.LineChart;
 
 namespace ElbeRio
 {
@@ -399,7 +399,7 @@ namespace ElbeRio
                         Color = ColorHelpers.Color.AppFrameworkDarkColor.ToFormsColor().ToSKColor()
                     });
                 }
-                SensorCharts.Add(new SensorChart { ChartData = new TimeSeriesChart { Entries = entries } });
+                SensorCharts.Add(new SensorChart { ChartData = new LineChart { Entries = entries } });
                 return new Microcharts.LineChart { Entries = entries, LineSize = 22f, LineMode = LineMode.Straight, LabelTextSize = 24 };
             }
             return null;
@@ -437,7 +437,7 @@ namespace ElbeRio
                     });
                 }
 
-                SensorCharts.Add(new SensorChart { ChartData =  new TimeSeriesChart { Entries = entries } });
+                SensorCharts.Add(new SensorChart { ChartData =  new LineChart { Entries = entries } });
                 return new Microcharts.LineChart { Entries = entries, LineSize = 22f, LineMode = LineMode.Straight, LabelTextSize = 24 };
             }
             return null;
