@@ -153,10 +153,10 @@ namespace BelroVik
             {
                 if (activityMetrics != null && activity != null)
                 {
-                    var aActivity = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
-                    if (!string.IsNullOrEmpty(aActivity))
+                    var activityName = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
+                    if (!string.IsNullOrEmpty(activityName))
                     {
-                        msg = msg + " #" + aActivity.Replace(" ", "");
+                        msg = msg + " #" + activityName.Replace(" ", "");
                     }
 
                     if (activity.calcMethod == 1)
@@ -239,15 +239,15 @@ namespace BelroVik
                     }
                 }
 
-                var activity = (ActivityType)null;
+                ActivityType activity = null;
                 // We are currently doing an activity lets find it's type and display it.
                 if (CommonState.LocationData.CurrentActivity != null && (summary == null || summary.runDate == DateTimeOffset.Now.Date))
                 {
                     activity = CommonState.LocationData.CurrentActivity;
-                    var aActivity = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
-                    if (!string.IsNullOrEmpty(aActivity))
+                    var activityName = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
+                    if (!string.IsNullOrEmpty(activityName))
                     {
-                        msg = msg + " #" + aActivity.Replace(" ", "");
+                        msg = msg + " #" + activityName.Replace(" ", "");
                     }
                 }
 
@@ -259,20 +259,20 @@ namespace BelroVik
 					if (activities == null || activities.Count == 0)
 					{
 						// Attempt to find the activities
-                        var actType = CommonState.Account.LapSummary.LapDetails.Where(l => l.activityTime.Date == summary.runDate);
+                        var dayLaps = CommonState.Account.LapSummary.LapDetails.Where(l => l.activityTime.Date == summary.runDate);
 
-						if (actType != null)
+						if (dayLaps != null)
 						{
 							activities = new List<ActivityType>();
 
-							foreach (var lap in actType)
+							foreach (var lap in dayLaps)
 							{
 								var actTypeId = lap.activityType;
-								var activity2 = ActivityTypeModel.GetActivityById(actTypeId);
+								var lapActivity = ActivityTypeModel.GetActivityById(actTypeId);
 
-								if (activity2 != null && !activities.Any(a => a.activityTypeId == activity2.activityTypeId))
+								if (lapActivity != null && !activities.Any(a => a.activityTypeId == lapActivity.activityTypeId))
 								{
-									activities.Add(activity2);
+									activities.Add(lapActivity);
 								}
 							}
 						}
@@ -293,10 +293,10 @@ namespace BelroVik
 
 							if (activity != null)
 							{
-								var aActivity = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
-								if (!string.IsNullOrEmpty(aActivity))
+								var activityName = ElbeRio.Properties.Resources.ResourceManager.GetString("Activity" + activity.activityTypeId);
+								if (!string.IsNullOrEmpty(activityName))
 								{
-									msg = msg + " #" + aActivity.Replace(" ", "");
+									msg = msg + " #" + activityName.Replace(" ", "");
 								}
 							}
 						}
