@@ -517,14 +517,14 @@ namespace BelroVik
         {
             var iconDefault = "\uE12F";
 
-            var temp = value as SensorKitSDK.SensorModel;
-            if (temp?.Tag != null)
+            var sensor = value as SensorKitSDK.SensorModel;
+            if (sensor?.Tag != null)
             {
                 // If tag match with activitytype then use activitytype icon
-                if (Enum.TryParse(temp.Tag, true, out SensorKitSDK.SensorTagsEnum stag) && Enum.TryParse(temp.Tag, true, out ActivityTypesEnum atype))
+                if (Enum.TryParse(sensor.Tag, true, out SensorKitSDK.SensorTagsEnum sensorTag) && Enum.TryParse(sensor.Tag, true, out ActivityTypesEnum activityType))
                 {
-                    if (atype.ToString() == stag.ToString())
-                        return ActivityType.GetActivityFontIconById((int)atype);
+                    if (activityType.ToString() == sensorTag.ToString())
+                        return ActivityType.GetActivityFontIconById((int)activityType);
                 }
             }
 
@@ -541,10 +541,10 @@ namespace BelroVik
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo language)
         {
-            var temp = value as SensorKitSDK.SensorModel;
-            if (temp?.Tag != null)
+            var sensor = value as SensorKitSDK.SensorModel;
+            if (sensor?.Tag != null)
             {
-                return temp.Tag;
+                return sensor.Tag;
             }
 
             return ElbeRio.Properties.Resources.Tag;
@@ -560,10 +560,10 @@ namespace BelroVik
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo language)
         {
-            var temp = value as int?;
-            if (temp != null)
+            var activityTypeId = value as int?;
+            if (activityTypeId != null)
             {
-                return ActivityType.GetActivityFontIconById((int)temp);
+                return ActivityType.GetActivityFontIconById((int)activityTypeId);
             }
 
             return ActivityType.GetActivityFontIconById(0);
@@ -597,10 +597,10 @@ namespace BelroVik
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo language)
         {
-            var temp = value as SensorKitSDK.SensorInformation;
-            if (temp != null)
+            var sensor = value as SensorKitSDK.SensorInformation;
+            if (sensor != null)
             {
-                return $"sensor_{temp.Model.ToString().ToLower()}.png";
+                return $"sensor_{sensor.Model.ToString().ToLower()}.png";
             }
 
             return "sensor_default.png";
