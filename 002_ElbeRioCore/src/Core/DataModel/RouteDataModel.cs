@@ -828,8 +828,8 @@ namespace BelroVik
 				if (routes != null && routes.Count > 0) {
 					Route route = routes.LastOrDefault();
 					if (route != null) {
-						var current = UserRoutes.Any(r => r.userId == _userId && r.activityTypeId == activityType.activityTypeId && r.startTime == route.startTime);
-						if (!current) {
+						var alreadyAdded = UserRoutes.Any(r => r.userId == _userId && r.activityTypeId == activityType.activityTypeId && r.startTime == route.startTime);
+						if (!alreadyAdded) {
 							// Check if user was repeating a route
 							if (selectedRoute != null && selectedRoute.id != null) {
 								route.refId = selectedRoute.id;

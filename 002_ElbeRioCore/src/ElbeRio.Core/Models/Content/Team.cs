@@ -435,7 +435,7 @@ namespace BelroVik
             try
             {
                 return await CommonState._teamsTable
-                    .Where(t => t.ownerId == _userId && t.userId != null && t.userId != CommonState.Account.UserProfile.userId && t.teamName == "Friends" && t.isConfirmed == true)
+                    .Where(t => t.ownerId == _userId && t.userId != null && t.userId != CommonState.Account.UserProfile.userId && t.teamName == TeamModel.FRIENDS && t.isConfirmed == true)
                     .LoadAllAsync(1000);
             }
             catch (Exception ex)

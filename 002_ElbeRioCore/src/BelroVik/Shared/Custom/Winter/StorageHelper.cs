@@ -324,7 +324,7 @@ namespace BelroVik
                         if (newLocs.Count > 0)
                         {
                             string resultFile = $"tracking_{userId.Substring("Winter:".Length)}_{time:yyyyMMdd}";
-                            await JsonCache.Set("_tempLocsJS", resultFile, newLocs.OrderBy(n => n.Time));
+                            await JsonCache.Set(folderName, resultFile, newLocs.OrderBy(n => n.Time));
                             await ZipFileAsync(folder, resultFile + ".json");
                         }
 
