@@ -106,7 +106,7 @@ namespace ElbeRio
         {
             ToolbarItems.Clear();
 
-            var ctnLoc = new ToolbarItem
+            var settingsToolbarItem = new ToolbarItem
             {
                 Text = Properties.Resources.Settings,
                 Icon = "ic_action_core_overflow.png",
@@ -145,7 +145,7 @@ namespace ElbeRio
 
                 })
             };
-            ToolbarItems.Add(ctnLoc);
+            ToolbarItems.Add(settingsToolbarItem);
 
         }
 

@@ -301,7 +301,7 @@ namespace ElbeRio
             if (Route == null)
                 return;
             
-            ToolbarItem tmp = new ToolbarItem(AppResources.Settings, "ic_action_core_overflow.png", async() => {
+            ToolbarItem settingsToolbarItem = new ToolbarItem(AppResources.Settings, "ic_action_core_overflow.png", async() => {
                     string menu = null;
 
                     if (Route.userId != CommonState.Account.UserProfile.userId)
@@ -356,7 +356,7 @@ namespace ElbeRio
                     }
                 });
 
-            ToolbarItems.Add(tmp);
+            ToolbarItems.Add(settingsToolbarItem);
 
         }
 

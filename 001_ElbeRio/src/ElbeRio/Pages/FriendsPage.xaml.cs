@@ -35,7 +35,7 @@ namespace ElbeRio
 		private void UpdateToolbar()
 		{
 			this.ToolbarItems.Clear();
-			var item3 = new ToolbarItem(Properties.Resources.Settings, "ic_action_core_overflow.png", async () => {
+			var settingsToolbarItem = new ToolbarItem(Properties.Resources.Settings, "ic_action_core_overflow.png", async () => {
 				var action = await this.DisplayActionSheet(Properties.Resources.Menu.ToUpper(), Properties.Resources.Cancel.ToUpper(), null, Properties.Resources.Search.ToUpper());
 				if (action == Properties.Resources.Search.ToUpper())
 				{
@@ -43,7 +43,7 @@ namespace ElbeRio
 				}
 			});
 
-			this.ToolbarItems.Add(item3);
+			this.ToolbarItems.Add(settingsToolbarItem);
 		}
 
 		/// <summary>  
