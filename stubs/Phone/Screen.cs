@@ -86,6 +86,7 @@ namespace Phone
 		{
 			if (element == null || element is VisualElement && !((VisualElement)element).IsVisible)
 				return;
+			int targets = Targets.Count, fields = Fields.Count;
 			var view = element as View;
 			var recognizer = view?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
 			if (recognizer != null)
@@ -186,6 +187,12 @@ namespace Phone
 					foreach (var child in element.LogicalChildren.ToList())
 						Walk(child, tap);
 					break;
+			}
+			// A disabled view, and what is in it, is shown but takes no taps or typing.
+			if (element is VisualElement && !((VisualElement)element).IsEnabled)
+			{
+				Targets.RemoveRange(targets, Targets.Count - targets);
+				Fields.RemoveRange(fields, Fields.Count - fields);
 			}
 		}
 
