@@ -37,6 +37,7 @@ namespace ElbeRio.Tests
 			Run("tap Log in", "type E-mail jo@ex.com", "type Password wrong");
 			Assert.Contains("[Alert] Log in: Could not log in", Run("tap Log in"));
 			Assert.Contains("[Entry E-mail] jo@ex.com", Run("tap OK"));
+			Assert.Contains("[Entry E-mail] jo@ex.com", Run("tap Back", "tap Log in"));
 			Assert.Contains("== GPS tracker", Run("type Password secret1", "tap Log in"));
 			Assert.Contains("[Label] Jo", Run("menu"));
 			Assert.True(CommonState.Account.IsSavedProfileComplete);

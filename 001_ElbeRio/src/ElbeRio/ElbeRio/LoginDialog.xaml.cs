@@ -154,7 +154,7 @@ namespace ElbeRio
 		async void EmailLogin_Clicked (object sender, EventArgs e)
 		{
 			progress.IsRunning = true;
-			panelLogin.IsEnabled = true;
+			panelLogin.IsEnabled = false;
 			emailLoginButton.IsEnabled = false;
 
 			var hash = BelroVik.Encryption.Encrypt(password.Text);
@@ -171,7 +171,7 @@ namespace ElbeRio
 			else
 			{
 				await DisplayAlert(Properties.Resources.MsgLoginTitle, String.Format(Properties.Resources.MsgLoginAgain, err), Properties.Resources.OK);	
-				panelLogin.IsEnabled = false;
+				panelLogin.IsEnabled = true;
 			}
 				
 		}
