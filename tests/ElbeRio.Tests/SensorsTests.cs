@@ -47,7 +47,9 @@ namespace ElbeRio.Tests
 			OpenSensors();
 			Run("tap Sync", "tap Left ski");
 			Assert.Contains("[Label] turns(avg, g)", Run("tap chart BarChart"));
-			Assert.Contains("[Label] jumps(max, g)", Run("tap chart BarChart"));
+			string jumps = Run("tap chart BarChart");
+			Assert.Contains("[Label] jumps(max, g)", jumps);
+			Assert.Contains("[Chart BarChart] 3.4 | 3.1", jumps);
 			Assert.Contains("[Label] stress(avg, %)", Run("tap chart BarChart"));
 			Run("tap chart BarChart");
 			Assert.Contains("[Label] turns(avg, g)", Run("tap chart BarChart"));

@@ -497,7 +497,7 @@ namespace ElbeRio
             else if (currentChartMode == ChartMode.GForceJumps)
             {
                 max = (float)Sensor.AirGMax;
-                avg = (float)Sensor.TurnGAvg;
+                avg = (float)Sensor.AirGAvg;
             }
 
             var entries = new[]

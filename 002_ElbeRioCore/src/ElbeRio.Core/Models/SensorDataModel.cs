@@ -154,6 +154,10 @@ namespace BelroVik
         [IgnoreDataMember]
         public int AirCount => air;
 
+        // The average g-force of the jumps in the history, as TurnGAvg is of the turns.
+        [IgnoreDataMember]
+        public double AirGAvg => Instance == null ? 0 : Instance.AirHistory.Select(i => i.GForce).DefaultIfEmpty(0).Average();
+
         #endregion Computed Properties
 
         public Task SetLogging(bool enabled)
