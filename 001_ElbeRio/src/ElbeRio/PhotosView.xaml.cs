@@ -173,7 +173,8 @@ namespace ElbeRio
                 {
                     _isLoadingMissingComments = true;
 
-                    foreach (var pic in Items)
+                    var items = Items;
+                    foreach (var pic in items)
                     {
                         if (pic.likeCount > 0 || pic.commentCount > 0)
                         {
@@ -185,6 +186,10 @@ namespace ElbeRio
                     }
 
                     _isLoadingMissingComments = false;
+
+                    // Items set while this pass ran (more pics loaded) get theirs now
+                    if (items != Items)
+                        await LoadMissingCommentsAsync();
                 }
             }
             catch (Exception ex)
