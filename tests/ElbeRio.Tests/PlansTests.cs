@@ -26,8 +26,15 @@ namespace ElbeRio.Tests
 		public void FreePlanLandsInMyPlansWithItsSchedule()
 		{
 			WritePlans();
+			Directory.CreateDirectory(Path.Combine(Home, "local", "plans_elberio"));
+			File.WriteAllText(Path.Combine(Home, "local", "plans_elberio", "plan_201.json"), @"[
+ {""id"":22,""productId"":201,""activityOrder"":1,""activityName"":""Stretching video"",""activityTypeId"":50001,""duration"":1,""activityUrl"":""https://example.com/stretch""},
+ {""id"":23,""productId"":201,""activityOrder"":2,""activityName"":""Day off"",""activityTypeId"":50002,""duration"":1}]");
 			Run(OpenPlans);
-			Run("tap 10K runner", "back", "tap First 5K", "tap Schedule");
+			string plan = Run("tap 10K runner", "tap Schedule");
+			Assert.Contains(Day(0) + "| Stretching video | 1", plan);
+			Assert.Contains(Day(1) + "| Rest | 2", plan);
+			Run("back", "tap First 5K", "tap Schedule");
 			Assert.Contains(Day(0) + "| Running | 3.0", Screen);
 			Assert.Contains(Day(2) + "| Running | 5.0", Screen);
 

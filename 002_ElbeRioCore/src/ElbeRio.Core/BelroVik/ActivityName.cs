@@ -1,9 +1,9 @@
 namespace BelroVik
 {
-    // Activity type ids of the plan-only activities
+    // Activity type ids of the plan-only activities; Custom is opened from its page (TrainingPackage.IsVideo)
     public enum ActivityName
     {
-        Rest = 50001,
-        Custom = 50002
+        Rest = 50002,
+        Custom = 50001
     }
 }
